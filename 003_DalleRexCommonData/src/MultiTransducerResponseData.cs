@@ -1,0 +1,11 @@
+namespace DalleRex.CommonData
+{
+    public abstract class MultiTransducerResponseData
+    {
+        public TransducerType TransducerType = TransducerType.Unknown;
+
+        protected MultiTransducerResponseData()
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace DalleRex.CommonData
+{
+	public class PWCurrentCulture
+	{
+		public PWCurrentCulture()
+		{
+		}
+	}
+}

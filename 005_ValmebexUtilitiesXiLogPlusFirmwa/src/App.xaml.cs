@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace Valmebex.Utilities.XiLogPlus.FirmwareUpdater
+{
+    public partial class App : Application
+    {
+    }
+}
