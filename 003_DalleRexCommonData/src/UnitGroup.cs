@@ -13,7 +13,7 @@ namespace DalleRex.CommonData
 
         public Dictionary<DataUnitsEnum, UnitPair> Units { get; private set; }
 
-        internal UnitGroup(DataUnitsEnum baseUnit, LoggingFunctionEnum dataType, IEnumerable<UnitPair> unitsPairs)
+        internal UnitGroup(DataUnitsEnum baseUnit, LoggingFunctionEnum dataType, params UnitPair[] unitsPairs)
         {
             BaseUnit = baseUnit;
             DataType = dataType;

@@ -2,26 +2,14 @@ namespace DalleRex.CommonLib {
     using System;
     using System.Reflection;
     
-    internal class Language {
-        
-        private System.Resources.ResourceManager resourceMan;
-        
-        internal Language() {
-            this.resourceMan = new System.Resources.ResourceManager("DalleRex.CommonLib.Language", Assembly.GetExecutingAssembly());
-        }
-        
-        internal System.Resources.ResourceManager ResourceManager {
-            get {
-                return this.resourceMan;
-            }
-        }
+    internal partial class Language {
 
             /// <summary>
             ///   Looks up a localized string similar to Checking...
             /// </summary>
             internal System.String srChecking {
                 get {
-                    return this.resourceMan.GetString("srChecking");
+                    return ResourceManager.GetString("srChecking");
                 }
             }
             
@@ -30,7 +18,7 @@ namespace DalleRex.CommonLib {
             /// </summary>
             internal System.String srClearUp {
                 get {
-                    return this.resourceMan.GetString("srClearUp");
+                    return ResourceManager.GetString("srClearUp");
                 }
             }
             
@@ -39,7 +27,7 @@ namespace DalleRex.CommonLib {
             /// </summary>
             internal System.String srClearMemory {
                 get {
-                    return this.resourceMan.GetString("srClearMemory");
+                    return ResourceManager.GetString("srClearMemory");
                 }
             }
             
@@ -48,7 +36,7 @@ namespace DalleRex.CommonLib {
             /// </summary>
             internal System.String srBackUp {
                 get {
-                    return this.resourceMan.GetString("srBackUp");
+                    return ResourceManager.GetString("srBackUp");
                 }
             }
             
@@ -57,7 +45,7 @@ namespace DalleRex.CommonLib {
             /// </summary>
             internal System.String srCreateRestore {
                 get {
-                    return this.resourceMan.GetString("srCreateRestore");
+                    return ResourceManager.GetString("srCreateRestore");
                 }
             }
             
@@ -66,7 +54,7 @@ namespace DalleRex.CommonLib {
             /// </summary>
             internal System.String srDelete {
                 get {
-                    return this.resourceMan.GetString("srDelete");
+                    return ResourceManager.GetString("srDelete");
                 }
             }
             
@@ -75,7 +63,7 @@ namespace DalleRex.CommonLib {
             /// </summary>
             internal System.String SrError {
                 get {
-                    return this.resourceMan.GetString("SrError");
+                    return ResourceManager.GetString("SrError");
                 }
             }
             }

@@ -11,7 +11,7 @@ namespace DalleRex.CommonLib {
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "4.0.0.0")]
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
     [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
-    internal class Language {
+    internal partial class Language {
         
         private static global::System.Resources.ResourceManager resourceMan;
         

@@ -30,7 +30,8 @@ namespace DalleRex.CommonLib
             Unknown,
             DalleRex,
             DalleRexNet,
-            DalleRexSMS
+            DalleRexSMS,
+            Service
         }
     }
 }
