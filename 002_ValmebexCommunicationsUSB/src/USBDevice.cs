@@ -13,7 +13,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Text;
 using System.Threading;
-using MWinUSB;
 
 namespace Valmebex.Communications.USB
 {

@@ -62,8 +62,8 @@ namespace Valmebex.Communications.USB
     /// </summary>
     public enum DeviceSpeed
     {
-        Full = 3,
-        High = 2,
+        Full = 2,
+        High = 3,
         Low =1
     }
 

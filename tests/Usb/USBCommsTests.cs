@@ -1,0 +1,64 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Valmebex.Communications.USB;
+using Xunit;
+
+namespace Valmebex.Tests.Usb
+{
+    public class USBCommsTests
+    {
+        // The stand-in's placeholder device interface, VID and PID
+        static readonly Guid LoggerInterface = new Guid("8a3b5f10-0000-4000-8000-00000000d17a");
+
+        [Fact]
+        public void FindsOpensTalksToAndLosesADevice()
+        {
+            using (StandInLoggers loggers = new StandInLoggers())
+            {
+                loggers.PlugIn("one", "A100");
+                List<KeyValuePair<USBDevice, ConnectionAction>> changes = new List<KeyValuePair<USBDevice, ConnectionAction>>();
+                USBComms comms = new USBComms(LoggerInterface, "ffff", "0001");
+                comms.ConnectionChanged += (sender, device, action) => { lock (changes) changes.Add(new KeyValuePair<USBDevice, ConnectionAction>(device, action)); };
+                comms.Start();
+                try
+                {
+                    Assert.True(StandInLoggers.WaitFor(() => changes.Count == 1));
+                    USBDevice session = changes[0].Key;
+                    Assert.Equal(ConnectionAction.Connected, changes[0].Value);
+                    Assert.Contains("#one#", session.WinUSBDevice.Path);
+                    Assert.Equal("FFFF", session.WinUSBDevice.VendorID);
+                    Assert.Equal("0001", session.WinUSBDevice.ProductID);
+                    Assert.Equal(DeviceSpeed.Full, session.WinUSBDevice.DeviceSpeed);
+                    WinUSBPipe[] pipes = session.WinUSBDevice.Pipes;
+                    Assert.Equal(2, pipes.Length);
+                    Assert.All(pipes, p => Assert.IsType<WinUSBBulkPipe>(p));
+                    Assert.Equal(new[] { PipeDirection.In, PipeDirection.Out }, pipes.Select(p => p.PipeInformation.Direction).ToArray());
+
+                    string response = null;
+                    session.ResponseReceived += (sender, e) => response = e.Data;
+                    Assert.True(session.SendAsync("x"));
+                    Assert.True(StandInLoggers.WaitFor(() => response != null));
+                    Assert.Equal("x\r\nERR unknown command", response);
+
+                    bool sessionLost = false;
+                    session.Disconnected += d => sessionLost = true;
+                    loggers.PullOut("one");
+                    Assert.True(StandInLoggers.WaitFor(() => sessionLost && changes.Count == 2));
+                    Assert.Equal(ConnectionAction.Disconnected, changes[1].Value);
+                    Assert.Same(session, changes[1].Key);
+                    Assert.False(session.SendAsync("x", false));
+
+                    loggers.PlugIn("one", "A100");
+                    Assert.True(StandInLoggers.WaitFor(() => changes.Count == 3));
+                    Assert.Equal(ConnectionAction.Connected, changes[2].Value);
+                    Assert.Single(comms.Devices);
+                }
+                finally
+                {
+                    comms.Stop();
+                }
+            }
+        }
+    }
+}
