@@ -3,7 +3,7 @@ using System.Linq;
 
 using System.IO;
 
-using MVVM;
+using Valmebex.MVVM;
 
 namespace Valmebex.Utilities.XiLogPlus.FirmwareUpdater {
     /// <summary>

@@ -1,7 +1,7 @@
 using Valmebex.Logger.DeltaSeries;
 
 
-using MVVM;
+using Valmebex.MVVM;
 
 namespace Valmebex.Utilities.XiLogPlus.FirmwareUpdater {
     /// <summary>

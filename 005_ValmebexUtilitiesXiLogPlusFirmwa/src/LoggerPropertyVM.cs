@@ -3,7 +3,7 @@ using Valmebex.Utilities.XiLogPlus.FirmwareUpdater.Properties;
 using Valmebex.Logger.DeltaSeries;
 using Valmebex.Logger.DeltaSeries.Fields;
 
-using MVVM;
+using Valmebex.MVVM;
 
 namespace Valmebex.Utilities.XiLogPlus.FirmwareUpdater {
     /// <summary>
@@ -34,6 +34,7 @@ namespace Valmebex.Utilities.XiLogPlus.FirmwareUpdater {
         /// <param name="value">Value</param>
         public LoggerPropertyVM(string heading, string value) {
             Header = heading;
+            Value = value;
         }
 
         public LoggerPropertyVM(string heading, string value, object additional) : this(heading, value) {

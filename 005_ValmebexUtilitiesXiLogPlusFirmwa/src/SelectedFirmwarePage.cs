@@ -9,7 +9,7 @@ using System.Windows.Forms;
 
 using System.IO;
 using System.Text.RegularExpressions;
-using MVVM;
+using Valmebex.MVVM;
 
 
 

@@ -1,4 +1,3 @@
-using Valmebex.UILibrary;
 using Valmebex.UILibrary.Wpf;
 using System;
 namespace Valmebex.Utilities.XiLogPlus.FirmwareUpdater

@@ -52,6 +52,7 @@ typedef struct logger {
     int generation;          /* bumped by each restart: older handles are gone */
     double offline_until;    /* off USB until then, while restarting */
     int restart_pending;     /* restart once the prompt after RESTART has been read */
+    double restart_at;       /* then, a moment later, it restarts */
     packet *head, *tail;     /* reads waiting for the host */
     char line[512];
     size_t line_length;
@@ -99,6 +100,8 @@ static logger *find_logger(const char *folder, int create)
     return l;
 }
 
+static void restart(logger *l);
+
 /* A logger is on USB while its folder holds an info file and it is not restarting */
 static int plugged_in(const char *folder)
 {
@@ -107,6 +110,8 @@ static int plugged_in(const char *folder)
     if (!exists(info))
         return 0;
     logger *l = find_logger(folder, 0);
+    if (l && l->restart_at > 0 && now() >= l->restart_at)
+        restart(l);
     return !l || now() >= l->offline_until;
 }
 
@@ -265,6 +270,7 @@ static void restart(logger *l)
     path_in(taken, sizeof taken, l->folder, "application.hex");
     copy_file(app, taken);
     l->restart_pending = 0;
+    l->restart_at = 0;
     l->generation++;
     l->offline_until = now() + 1.0;
     l->line_length = 0;
@@ -479,8 +485,10 @@ BOOL WinUsb_ReadPipe(session *s, uint8_t pipe, uint8_t *buffer, uint32_t length,
             l->tail = NULL;
         memcpy(buffer, p->data, p->length);
         *transferred = (uint32_t)p->length;
-        if (l->restart_pending && !l->head)
-            restart(l);
+        if (l->restart_pending && !l->head) {
+            l->restart_pending = 0;
+            l->restart_at = now() + 0.2;
+        }
         free(p);
     }
     pthread_mutex_unlock(&lock);
