@@ -36,7 +36,8 @@ namespace Valmebex.Tests.Usb
                     Assert.Equal(new[] { PipeDirection.In, PipeDirection.Out }, pipes.Select(p => p.PipeInformation.Direction).ToArray());
 
                     string response = null;
-                    session.ResponseReceived += (sender, e) => response = e.Data;
+                    // The prompt that answers the session's prompt request comes with an empty response
+                    session.ResponseReceived += (sender, e) => { if (e.Data.Length > 0) response = e.Data; };
                     Assert.True(session.SendAsync("x"));
                     Assert.True(StandInLoggers.WaitFor(() => response != null));
                     Assert.Equal("x\r\nERR unknown command", response);
