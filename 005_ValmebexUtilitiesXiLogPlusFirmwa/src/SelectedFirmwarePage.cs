@@ -43,7 +43,7 @@ namespace Valmebex.Utilities.XiLogPlus.FirmwareUpdater {
         SafeObservable<FirmwareEntry> m_AvailableFirmware = new SafeObservable<FirmwareEntry>();
         public SafeObservable<FirmwareEntry> AvailableFirmware {
             get { return m_AvailableFirmware; }
-            set { m_AvailableFirmware = value; OnPropertyChanged("AvailabeFirmware"); }
+            set { m_AvailableFirmware = value; OnPropertyChanged("AvailableFirmware"); }
         }
 
         string m_CurrentFolder = String.Empty;

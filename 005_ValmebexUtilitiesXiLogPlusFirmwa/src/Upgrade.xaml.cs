@@ -316,7 +316,8 @@ namespace Valmebex.Utilities.XiLogPlus.FirmwareUpdater
             FileInfo fi = new FileInfo(filePath);
             if (fi.Exists)
             {
-                FIS = new FileStream(filePath, FileMode.Open, FileAccess.Read);
+                // Shared for reading only, so that nothing changes the file while it is sent
+                FIS = new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.Read);
                 binReader = new BinaryReader(FIS);
                 fileLength = fi.Length;
             }
@@ -325,8 +326,6 @@ namespace Valmebex.Utilities.XiLogPlus.FirmwareUpdater
                 return false;
             }
 
-            FIS.Lock(0, FIS.Length);
-
             long fileLengthLeft = FIS.Length;
             long totalWritten = 0;
 
@@ -334,7 +333,6 @@ namespace Valmebex.Utilities.XiLogPlus.FirmwareUpdater
             {
                 if (Updater.SelectedLogger == null || !Updater.SelectedLogger.IsConnected)
                 {
-                    FIS.Unlock(0, FIS.Length);
                     binReader.Close();
                     return false;
                 }
@@ -376,7 +374,6 @@ namespace Valmebex.Utilities.XiLogPlus.FirmwareUpdater
                 successful = false;
             }
 
-            FIS.Unlock(0, FIS.Length);
             binReader.Close();
 
             CurrentTask.AdditionalInfo = string.Empty;
