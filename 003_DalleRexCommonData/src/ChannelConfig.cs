@@ -284,7 +284,7 @@ namespace DalleRex.CommonData
                         strDescription = resourceManager.GetString("srNone");
                         break;
                     case LoggingFunctionEnum.pH:
-                        strDescription = resourceManager.GetString("srpH");
+                        strDescription = resourceManager.GetString("srPH");
                         break;
                     case LoggingFunctionEnum.Pressure:
                         strDescription = resourceManager.GetString("srPressure");

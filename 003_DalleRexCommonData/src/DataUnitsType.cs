@@ -141,13 +141,13 @@ namespace DalleRex.CommonData
 
             // Conductivity
             UnitGroup laCon = new UnitGroup(DataUnitsEnum.MicroSiemens, LoggingFunctionEnum.Conductivity,
-                                       new UnitPair(DataUnitsEnum.MilliSiemens, 1000));
+                                       new UnitPair(DataUnitsEnum.MilliSiemens, 0.001m));
             laGroups.Add(laCon);
 
             // Temperature
             UnitGroup laTemp = new UnitGroup(DataUnitsEnum.DegreesCentigrade, LoggingFunctionEnum.Temperature,
                                        new UnitPair(DataUnitsEnum.DegreesFarenheit, (decimal p) => (p * 9) / 5 + 32, (decimal p) => (p - 32) * 5 / 9),
-                                       new UnitPair(DataUnitsEnum.DegreesKelvin, (decimal p) => p + 27416E-2m, (decimal p) => p - 27416E-2m));
+                                       new UnitPair(DataUnitsEnum.DegreesKelvin, (decimal p) => p + 27315E-2m, (decimal p) => p - 27315E-2m));
             laGroups.Add(laTemp);
 
             // Energy
@@ -798,7 +798,7 @@ namespace DalleRex.CommonData
                     }
                 case DataUnitsEnum.Joules:
                     {
-                        lsDescription = bAbreviation ? "J" : resourceManager.GetString("srJoule", lcUIC);
+                        lsDescription = bAbreviation ? "J" : resourceManager.GetString("srJoules", lcUIC);
                         break;
                     }
                 case DataUnitsEnum.JoulesPerSecond:

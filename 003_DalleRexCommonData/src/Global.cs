@@ -42,31 +42,31 @@ namespace DalleRex.CommonData
                     int iInterval = int.Parse(strings[0]);
                     if (iInterval >= 0)
                     {
-                        if (strings[1].IndexOf(objCommonDataResourceManager.GetString("srSecond")) >= 0 || strings[1].IndexOf(objCommonDataResourceManager.GetString("srSecondAbr")) >= 0 || strings[1].IndexOf(objCommonDataResourceManager.GetString("srSecondPlural")) >= 0)
+                        if (strings[1].IndexOf(objCommonDataResourceManager.GetString("srSecond").ToUpper()) >= 0 || strings[1].IndexOf(objCommonDataResourceManager.GetString("srSecondAbr").ToUpper()) >= 0 || strings[1].IndexOf(objCommonDataResourceManager.GetString("srSecondPlural").ToUpper()) >= 0)
                         {
                             eResult = (ReadingIntervalEnum)iInterval;
                         }
-                        else if (strings[1].IndexOf(objCommonDataResourceManager.GetString("srMinute")) >= 0 || strings[1].IndexOf(objCommonDataResourceManager.GetString("srMinuteAbr")) >= 0 || strings[1].IndexOf(objCommonDataResourceManager.GetString("srMinutePlural")) >= 0)
+                        else if (strings[1].IndexOf(objCommonDataResourceManager.GetString("srMinute").ToUpper()) >= 0 || strings[1].IndexOf(objCommonDataResourceManager.GetString("srMinuteAbr").ToUpper()) >= 0 || strings[1].IndexOf(objCommonDataResourceManager.GetString("srMinutePlural").ToUpper()) >= 0)
                         {
                             eResult = (ReadingIntervalEnum)(int)TimeSpan.FromMinutes(iInterval).TotalSeconds;
                         }
-                        else if (strings[1].IndexOf(objCommonDataResourceManager.GetString("srHour")) >= 0 || strings[1].IndexOf(objCommonDataResourceManager.GetString("srHourPlural")) >= 0)
+                        else if (strings[1].IndexOf(objCommonDataResourceManager.GetString("srHour").ToUpper()) >= 0 || strings[1].IndexOf(objCommonDataResourceManager.GetString("srHourPlural").ToUpper()) >= 0)
                         {
                             eResult = (ReadingIntervalEnum)(int)TimeSpan.FromHours(iInterval).TotalSeconds;
                         }
-                        else if (strings[1].IndexOf(objCommonDataResourceManager.GetString("srDay")) >= 0 || strings[1].IndexOf(objCommonDataResourceManager.GetString("srDayPlural")) >= 0)
+                        else if (strings[1].IndexOf(objCommonDataResourceManager.GetString("srDay").ToUpper()) >= 0 || strings[1].IndexOf(objCommonDataResourceManager.GetString("srDayPlural").ToUpper()) >= 0)
                         {
                             eResult = (ReadingIntervalEnum)(int)TimeSpan.FromDays(iInterval).TotalSeconds;
                         }
-                        else if (strings[1].IndexOf(objCommonDataResourceManager.GetString("srWeek")) >= 0 || strings[1].IndexOf(objCommonDataResourceManager.GetString("srWeekPlural")) >= 0)
+                        else if (strings[1].IndexOf(objCommonDataResourceManager.GetString("srWeek").ToUpper()) >= 0 || strings[1].IndexOf(objCommonDataResourceManager.GetString("srWeekPlural").ToUpper()) >= 0)
                         {
                             eResult = (ReadingIntervalEnum)(int)TimeSpan.FromDays(iInterval * 7).TotalSeconds;
                         }
-                        else if (strings[1].IndexOf(objCommonDataResourceManager.GetString("srMonth")) >= 0 || strings[1].IndexOf(objCommonDataResourceManager.GetString("srMonthPlural")) >= 0)
+                        else if (strings[1].IndexOf(objCommonDataResourceManager.GetString("srMonth").ToUpper()) >= 0 || strings[1].IndexOf(objCommonDataResourceManager.GetString("srMonthPlural").ToUpper()) >= 0)
                         {
                             eResult = (ReadingIntervalEnum)(int)TimeSpan.FromDays(iInterval * 28).TotalSeconds;
                         }
-                        else if (strings[1].IndexOf(objCommonDataResourceManager.GetString("srYear")) >= 0 || strings[1].IndexOf(objCommonDataResourceManager.GetString("srYearPlural")) >= 0)
+                        else if (strings[1].IndexOf(objCommonDataResourceManager.GetString("srYear").ToUpper()) >= 0 || strings[1].IndexOf(objCommonDataResourceManager.GetString("srYearPlural").ToUpper()) >= 0)
                         {
                             eResult = (ReadingIntervalEnum)(int)TimeSpan.FromDays(iInterval * 365).TotalSeconds;
                         }
@@ -117,7 +117,8 @@ namespace DalleRex.CommonData
             Array allReadingIntervals = Enum.GetValues(typeof(ReadingIntervalEnum));
             if (eMaxInterval == ReadingIntervalEnum.riUnknown)
             {
-                eMaxInterval = (ReadingIntervalEnum)allReadingIntervals.GetValue(allReadingIntervals.Length - 1);
+                // riUnknown (-1) sorts last, as an unsigned value: the longest interval stands before it
+                eMaxInterval = (ReadingIntervalEnum)allReadingIntervals.GetValue(allReadingIntervals.Length - 2);
             }
             int iMinIndex = -1;
             int iMaxIndex = -1;
@@ -201,7 +202,7 @@ namespace DalleRex.CommonData
         {
             get
             {
-                return BitConverter.ToInt32(data, 28) + BitConverter.ToInt32(data, 32);
+                return ((Int64)BitConverter.ToUInt32(data, 28) << 32) + BitConverter.ToUInt32(data, 32);
             }
         }
         public String FileName

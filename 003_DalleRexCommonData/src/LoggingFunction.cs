@@ -1592,7 +1592,7 @@ namespace DalleRex.CommonData
                         }
                     }
                     else
-                        throw new LoggedDataException(string.Format("{0} {1}", SiteName, resourceManager.GetString("srNoLoggingFunctionsFound")));
+                        throw new LoggedDataException(string.Format("{0} {1}", SiteName, resourceManager.GetString("srNoLoggingFunctionFound")));
                 }
                 else
                     throw new LoggedDataException(resourceManager.GetString("srNoSitesFound"));

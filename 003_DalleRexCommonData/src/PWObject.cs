@@ -125,7 +125,7 @@ namespace DalleRex.CommonData
 		{
 			BasePWObject	objPWObject						=				null;
 
-			if((int)this.DataObjectType > (int)ObjectType.SetupData)
+			if((int)this.DataObjectType > (int)ObjectType.Site)
 			{
 				objPWObject									=				this.Parent;
 			}
@@ -155,7 +155,7 @@ namespace DalleRex.CommonData
 		protected virtual string GetLongName()
 		{
 			string name							   = this.Name;
-			if((int)this.DataObjectType > (int)ObjectType.SetupData)
+			if((int)this.DataObjectType > (int)ObjectType.Site)
 			{
 				name							   = string.Format("{0} - {1}", this.Parent.Name, name);
 			}

@@ -1,0 +1,101 @@
+using System;
+using System.Collections;
+using System.Windows.Forms;
+using DalleRex.CommonData;
+using Xunit;
+
+namespace Valmebex.Tests.CommonData
+{
+    public class DatesAndTreeTests
+    {
+        static readonly DateTime Day = new DateTime(2024, 3, 1);
+
+        [Fact]
+        public void DateRangesOverlapJoinAndIntersect()
+        {
+            DateRange morning = new DateRange(Day.AddHours(6), Day.AddHours(12));
+            DateRange noon = new DateRange(Day.AddHours(11), Day.AddHours(14));
+            DateRange night = new DateRange(Day.AddHours(20), Day.AddHours(22));
+
+            Assert.True(morning.Overlaps(noon));
+            Assert.False(morning.Overlaps(night));
+            Assert.Equal(new DateRange(Day.AddHours(11), Day.AddHours(12)), morning.Smallest(noon));
+            Assert.Null(morning.Smallest(night));
+            Assert.True(morning.Join(noon));
+            Assert.Equal(new DateRange(Day.AddHours(6), Day.AddHours(14)), morning);
+            Assert.True(morning.Includes(Day.AddHours(13)));
+            Assert.False(morning.Join(night));
+        }
+
+        [Fact]
+        public void GapsThatOverlapAreJoined()
+        {
+            Gaps gaps = new Gaps("Flow", TimeSpan.FromMinutes(15), new LoggingFunctionType());
+            gaps.AddGap(Day.AddHours(1), Day.AddHours(2));
+            gaps.AddGap(Day.AddHours(1.5), Day.AddHours(3));
+            gaps.AddGap(Day.AddHours(5), TimeSpan.FromHours(1));
+
+            Assert.Equal(2, gaps.GapPeriods.Count);
+            Assert.Contains(new DateRange(Day.AddHours(1), Day.AddHours(3)), gaps.GapPeriods);
+            Assert.Single(gaps.GetGapsInScope(new DateRange(Day.AddHours(4), Day.AddHours(8))).GapPeriods);
+        }
+
+        [Fact]
+        public void DaysMaskReadsAndWritesItsMask()
+        {
+            DaysMask mask = new DaysMask();
+            mask.Mask = "1010001";
+
+            Assert.True(mask.Monday);
+            Assert.False(mask.Tuesday);
+            Assert.True(mask.Wednesday);
+            Assert.True(mask.Sunday);
+            Assert.Equal("1010001", mask.Mask);
+        }
+
+        [Fact]
+        public void ObjectsUnderASiteBelongToIt()
+        {
+            PWObject root = PWObject.Create(ObjectType.Root, "All", null);
+            PWObject group = PWObject.Create(ObjectType.Group, "North", root);
+            PWObject site = PWObject.Create(ObjectType.Site, "Reservoir", group);
+            PWObject flow = PWObject.Create(ObjectType.LoggedData, "Flow", site);
+            PWObject setup = PWObject.Create(ObjectType.SetupData, "Setup", site);
+            PWObject events = PWObject.Create(ObjectType.EventData, "Events", site);
+
+            Assert.Same(site, flow.GetAssociatedSite());
+            Assert.Same(site, setup.GetAssociatedSite());
+            Assert.Same(site, events.GetAssociatedSite());
+            Assert.Same(site, site.GetAssociatedSite());
+            Assert.Null(group.GetAssociatedSite());
+            Assert.Equal("Reservoir - Flow", flow.LongName);
+            Assert.Equal(new object[] { events, flow, setup }, site.Children.ToArray());
+        }
+
+        [Fact]
+        public void TreeNodesSortByObjectTypeThenName()
+        {
+            PWObject root = PWObject.Create(ObjectType.Root, "All", null);
+            TreeNode[] nodes =
+            {
+                new TreeNode { Tag = PWObject.Create(ObjectType.Site, "B", root) },
+                new TreeNode { Tag = PWObject.Create(ObjectType.Group, "Z", root) },
+                new TreeNode { Tag = PWObject.Create(ObjectType.Site, "A", root) },
+            };
+            Array.Sort(nodes, new PWObjectNodeSorter());
+
+            Assert.Equal(new[] { "Z", "A", "B" }, Array.ConvertAll(nodes, n => ((PWObject)n.Tag).Name));
+        }
+
+        [Fact]
+        public void FileInformationReadsSizesOver4GiB()
+        {
+            FileInformation info = new FileInformation();
+            byte[] data = info;
+            BitConverter.GetBytes(1u).CopyTo(data, 28);
+            BitConverter.GetBytes(5u).CopyTo(data, 32);
+
+            Assert.Equal(0x100000005L, info.FileSize);
+        }
+    }
+}
