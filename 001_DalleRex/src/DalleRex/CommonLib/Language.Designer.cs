@@ -63,7 +63,7 @@ namespace DalleRex.CommonLib {
             /// </summary>
             internal System.String SrError {
                 get {
-                    return ResourceManager.GetString("SrError");
+                    return ResourceManager.GetString("srError");
                 }
             }
             }

@@ -64,7 +64,7 @@ namespace DalleRex.CommonLib
 			bool blnMinusFound = (a_strText.IndexOf('-') == -1) ? false : true;
 			int iOffset = 1;
 			
-			if (blnDecFound)
+			if (blnDecFound && bFloat)
 			{
 				setOfAllowedNumbers = setOfAllowedNumbers.Remove(0,iOffset);
 				iOffset--;

@@ -53,6 +53,7 @@ namespace DalleRex.CommonLib
 			m_strUserName = objConfigFile.GetString("InternetSMS", "UserName", m_strUserName);
 			m_strPassword = objConfigFile.Decrypt("InternetSMS", "Password", m_strPassword);
 			
+			m_bSRR = objConfigFile.GetBoolean("InternetSMS", "SRR", m_bSRR);
 			m_bDBLoggersOnly = objConfigFile.GetBoolean("InternetSMS", "DBLoggersOnly", m_bDBLoggersOnly);
 			m_strProxyUserName = objConfigFile.GetString("InternetSMS", "ProxyUserName", m_strProxyUserName);
 			m_strProxyPassword = objConfigFile.Decrypt("InternetSMS", "ProxyPassword", m_strProxyPassword);

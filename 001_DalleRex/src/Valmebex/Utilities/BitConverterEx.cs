@@ -310,7 +310,7 @@ namespace Valmebex.Utilities
                 iClearMask = (iClearMask << 1) + 1;
             }
 
-            while (--iStartBit > 0)
+            while (iStartBit-- > 0)
             {
                 iClearMask  <<= 1;
                 iBitFlagValue <<= 1;

@@ -733,7 +733,7 @@ namespace Valmebex.Utilities
         /// <param name="strValue">represents the string to be set as attribute value</param>
         public void SetString(string strSection, string strAttributeDescription, string strValue)
         {
-            SetString(CONFIG_SECTION, strSection, strAttributeDescription, strValue);
+            SetString(this.m_strSectionName, strSection, strAttributeDescription, strValue);
         }
 
         /// <summary>

@@ -39,7 +39,7 @@ namespace Valmebex.Utilities
 				// If rounding up to a week or more, get back to day of week 1.
 			else if (tsInterval.Days >= 7)
 			{
-				while ((int)dtRoundedValue.DayOfWeek > 1)
+				while (dtRoundedValue.DayOfWeek != DayOfWeek.Monday)
 				{
 					dtRoundedValue -= new TimeSpan(1,0,0,0,0);
 				}

@@ -114,7 +114,7 @@ namespace Valmebex.Utilities
 				else
 					iRet = String.Compare((x as ListViewItem).SubItems[Column].Text, 
 						(y as ListViewItem).SubItems[Column].Text);
-				if(Ascending)
+				if(!Ascending)
 					iRet *= -1;
 				return iRet;
 			}

@@ -27,7 +27,7 @@ namespace Valmebex.Utilities
             new CharSub ("\\n",  "\n"),
             new CharSub ("\\r",  "\r"),
             new CharSub ("\\t",  "\t"),
-            new CharSub ("\\",   "\\"),
+            new CharSub ("\\\\", "\\"),
         };
 
         /// <summary>
@@ -44,14 +44,15 @@ namespace Valmebex.Utilities
         }
 
         /// <summary>
-        /// Replaces each control character and each file-name-illegal character with a percent sign
-        /// and at least two uppercase hex digits, so ':' (0x3A) becomes "%3A".
+        /// Replaces each control character, each file-name-illegal character and the percent sign
+        /// itself with a percent sign and at least two uppercase hex digits, so ':' (0x3A) becomes
+        /// "%3A" and Unescape gives back the original.
         /// </summary>
         public static string Escape (string strValue)
         {
             string strResult = "";
             for (int idx = 0; idx < strValue.Length; idx++)
-                if (strValue [idx] >= ' ' && "\\/:*?\"<>|".IndexOf (strValue [idx]) == -1)
+                if (strValue [idx] >= ' ' && "\\/:*?\"<>|%".IndexOf (strValue [idx]) == -1)
                     strResult += strValue [idx];
                 else
                     strResult += string.Format ("%{0:X2}", (int)strValue [idx]);

@@ -15,14 +15,10 @@ namespace Valmebex.Win32
 		public FindData(Win32API.Win32FindData objFindData)
 		{
 			FileAttributes    = (FileAttributes) objFindData.FileAttributes;
-			uint dwTime       = (objFindData.creationTime_lowDateTime & 0xffff) + ((objFindData.creationTime_highDateTime & 0xffff) << 16);
-			dtCreation        = Win32API.GetDateTimeFromTimeT(dwTime);
-			dwTime            = (objFindData.lastAccessTime_lowDateTime & 0xffff) + ((objFindData.lastAccessTime_highDateTime & 0xffff) << 16);
-			dtLastAccess      = Win32API.GetDateTimeFromTimeT(dwTime);
-			dwTime            = (objFindData.lastWriteTime_lowDateTime & 0xffff) + ((objFindData.lastWriteTime_highDateTime & 0xffff) << 16);
-			dtLastWrite       = Win32API.GetDateTimeFromTimeT(dwTime);
-			dwTime            = (objFindData.nFileSizeLow & 0xffff) + ((objFindData.nFileSizeHigh & 0xffff) << 16);
-			FileSize          = dwTime;
+			dtCreation        = DateTime.FromFileTime(((long)objFindData.creationTime_highDateTime << 32) + objFindData.creationTime_lowDateTime);
+			dtLastAccess      = DateTime.FromFileTime(((long)objFindData.lastAccessTime_highDateTime << 32) + objFindData.lastAccessTime_lowDateTime);
+			dtLastWrite       = DateTime.FromFileTime(((long)objFindData.lastWriteTime_highDateTime << 32) + objFindData.lastWriteTime_lowDateTime);
+			FileSize          = ((ulong)objFindData.nFileSizeHigh << 32) + objFindData.nFileSizeLow;
 			FileName          = objFindData.fileName;
 		}
 	}
