@@ -126,7 +126,6 @@ namespace Valmebex.Utilities
 			// object. Setting this property immediately sorts the 
 			// ListView using the ListViewItemComparer object.
 			this.ListViewItemSorter = new ListViewItemComparer(iColumn, bAscending, IsDateColumn(iColumn));
-			this.ListViewEx_ColumnClick(null, new ColumnClickEventArgs(iColumn));
 		}
 
 		/// <summary>

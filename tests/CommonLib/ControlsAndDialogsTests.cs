@@ -1,0 +1,171 @@
+using System;
+using System.Drawing;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using DalleRex.CommonLib;
+using Valmebex.Utilities;
+using Xunit;
+
+namespace Valmebex.Tests.CommonLib
+{
+    public class ControlsAndDialogsTests
+    {
+        static Bitmap Snapshot(Control control)
+        {
+            Bitmap bitmap = new Bitmap(control.Width, control.Height);
+            control.DrawToBitmap(bitmap, new Rectangle(0, 0, control.Width, control.Height));
+            return bitmap;
+        }
+
+        static bool Shows(Bitmap bitmap, Color color)
+        {
+            for (int x = 0; x < bitmap.Width; x++)
+                for (int y = 0; y < bitmap.Height; y++)
+                {
+                    Color pixel = bitmap.GetPixel(x, y);
+                    if (Math.Abs(pixel.R - color.R) + Math.Abs(pixel.G - color.G) + Math.Abs(pixel.B - color.B) < 30)
+                        return true;
+                }
+            return false;
+        }
+
+        [Fact]
+        public void SevenSegmentDigitsLightTheirSegments()
+        {
+            DigitalDisplay digit = new DigitalDisplay();
+            digit.PenColor = Color.Lime;
+            digit.DimPen = Color.Navy;
+            digit.CalculateAllParameters(new Rectangle(0, 0, 40, 80));
+            using (Bitmap bitmap = new Bitmap(40, 80))
+            using (Graphics g = Graphics.FromImage(bitmap))
+            {
+                digit.Draw(1, g);
+                Assert.Equal(Color.Navy.ToArgb(), bitmap.GetPixel(20, 2).ToArgb());   // top segment unlit
+                Assert.Equal(Color.Lime.ToArgb(), bitmap.GetPixel(37, 20).ToArgb());  // top right lit
+                digit.Draw(8, g);
+                Assert.Equal(Color.Lime.ToArgb(), bitmap.GetPixel(20, 2).ToArgb());
+                Assert.Equal(Color.Lime.ToArgb(), bitmap.GetPixel(20, 40).ToArgb());  // middle
+                digit.DrawColon(null, ColonType.Circular, true);
+            }
+        }
+
+        [Fact]
+        public void TheDigitalTimerCountsAndDrawsItsDigits()
+        {
+            using (Form form = new Form())
+            {
+                DigitalTimerCtrl timer = new DigitalTimerCtrl { Size = new Size(354, 70) };
+                form.Controls.Add(timer);
+                form.Show();
+                timer.NumberColor = Color.Lime;
+                timer.ClockType = ClockType.StopWatch;
+                timer.Time = new TimeSpan(1, 59, 59);
+                timer.Reset();
+                timer.Step();
+                Assert.True(Shows(Snapshot(timer), Color.Lime));
+                Assert.Equal(Color.Lime, timer.NumberColor);
+            }
+        }
+
+        [Fact]
+        public void TheAnalogueClockShowsItsTimeAndHands()
+        {
+            using (Form form = new Form())
+            {
+                AnalogClockPW clock = new AnalogClockPW();
+                form.Controls.Add(clock);
+                form.Show();
+                DateTime time = new DateTime(2024, 3, 1, 10, 20, 30);
+                clock.Time = time;
+                clock.RefreshDisplay();
+                Assert.Equal(time, clock.Time);
+
+                AnalogClock face = clock.Controls.OfType<AnalogClock>().Single();
+                Assert.Equal(time.ToLongTimeString(), face.GetTime());
+                Assert.Equal(time.ToShortDateString(), face.GetDate());
+                Assert.True(Shows(Snapshot(face), face.HourHandColor));
+            }
+        }
+
+        [Fact]
+        public void ListViewSortsByColumnEachWay()
+        {
+            using (Form form = new Form())
+            {
+                ListViewEx list = new ListViewEx { View = View.Details };
+                form.Controls.Add(list);
+                form.Show();
+                list.Columns.Add("Site");
+                list.Items.AddRange(new[] { new ListViewItem("b"), new ListViewItem("a"), new ListViewItem("c") });
+                list.Sort(0, true);
+                Assert.Equal(new[] { "a", "b", "c" }, list.Items.Cast<ListViewItem>().Select(i => i.Text).ToArray());
+                list.Sort(0, false);
+                Assert.Equal(new[] { "c", "b", "a" }, list.Items.Cast<ListViewItem>().Select(i => i.Text).ToArray());
+            }
+        }
+
+        [Fact]
+        public void OtherControlsOpenAndHoldTheirState()
+        {
+            using (Form form = new Form())
+            {
+                StatusControl status = new StatusControl { Title = "Battery", Good = 80, Bad = 20 };
+                LabelEx label = new LabelEx { Text = "Caption", Size = new Size(100, 20) };
+                DalleRexHeader header = new DalleRexHeader { LabelText = "Import", Size = new Size(100, 20) };
+                ValmebexBtn button = new ValmebexBtn();
+                MessageTip tip = new MessageTip();
+                PropertyTree tree = new PropertyTree();
+                PropertiesControl options = new PropertiesControl();
+                SelectionControl selector = new SelectionControl();
+                form.Controls.AddRange(new Control[] { status, label, header, button, tip, tree, options, selector });
+                form.Show();
+
+                TreeNode category = options.AddCategory("Comms");
+                Control page = options.AddPage(category, new Panel { Text = "Modem" });
+                Assert.Equal("Modem", category.Nodes[0].Text);
+                Assert.Same(page, category.Nodes[0].Tag);
+
+                selector.Add("First", new Panel());
+                selector.Add("Second", new Panel());
+                Assert.Equal(2, selector.Count);
+
+                tip.Text = "Saved";
+                Assert.True(tip.Visible);
+                Assert.Equal("Saved", tip.Controls.OfType<TextBox>().Single().Text);
+                Assert.Equal("Import", header.Text);
+                Assert.Equal("Battery", status.Title);
+                Assert.NotNull(Snapshot(label));
+            }
+        }
+
+        [Fact]
+        public void TheMessageListShowsItsMessagesLineByLine()
+        {
+            using (ListMsgBox box = new ListMsgBox(true, "Import"))
+            {
+                box.AddMsg("first\r\nsecond");
+                Assert.True(box.Visible);
+                ListBox list = box.Controls.OfType<ListBox>().Single();
+                Assert.Equal(new[] { "first ", "second", " " }, list.Items.Cast<string>().ToArray());
+                Assert.Equal("Import", box.Controls.OfType<DalleRexHeader>().Single().LabelText);
+            }
+        }
+
+        [Fact]
+        public void TheProgressDialogRunsItsWorkerWhenShown()
+        {
+            ManualResetEvent ran = new ManualResetEvent(false);
+            using (Progress progress = new Progress(new Thread(() => ran.Set())))
+            {
+                progress.HeaderText = "Reading";
+                progress.Max = 10;
+                progress.Value = 5;
+                progress.Show();
+                Assert.True(ran.WaitOne(5000));
+                Assert.Equal("  Reading", progress.HeaderText);
+                Assert.Equal(5, progress.Value);
+            }
+        }
+    }
+}
