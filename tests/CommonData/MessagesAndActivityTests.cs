@@ -28,6 +28,21 @@ namespace Valmebex.Tests.CommonData
         }
 
         [Fact]
+        public void TextMessagesGoToTheLocalNumberInBothForms()
+        {
+            Valmebex.Tests.CommonLib.BesideTheProgram.Place("SMSDialing.xml");
+            DalleRex.CommonLib.SMSProperties properties = new DalleRex.CommonLib.SMSProperties();
+            properties.SelectedDialingCode = "United_Kingdom";
+            properties.Save();
+
+            SMSTextMessage message = new SMSTextMessage("07700900123", "READ");
+
+            Assert.Equal("READ", message.Content);
+            Assert.Equal("07700900123", message.PhoneNumber.LocalNumber);
+            Assert.Equal("+447700900123", message.PhoneNumber.InternationalNumber);
+        }
+
+        [Fact]
         public void NetworksHaveDefaultsOnFirstUse()
         {
             NetworkConfig networks = new NetworkConfig();

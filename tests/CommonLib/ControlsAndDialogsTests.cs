@@ -169,3 +169,49 @@ namespace Valmebex.Tests.CommonLib
         }
     }
 }
+
+namespace Valmebex.Tests.CommonLib
+{
+    public class MessageBoxTests
+    {
+        [Fact]
+        public void MessageBoxesFromOtherThreadsShowOnTheTopFormsThread()
+        {
+            int uiThread = 0, shownOn = 0;
+            Form top = null;
+            ManualResetEvent ready = new ManualResetEvent(false);
+            Thread ui = new Thread(() =>
+            {
+                top = new Form();
+                System.Windows.Forms.Timer closer = new System.Windows.Forms.Timer { Interval = 50 };
+                closer.Tick += (s, e) =>
+                {
+                    Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Text == "Modem");
+                    if (box != null)
+                    {
+                        shownOn = Thread.CurrentThread.ManagedThreadId;
+                        box.Close();
+                    }
+                };
+                top.Load += (s, e) => { uiThread = Thread.CurrentThread.ManagedThreadId; closer.Start(); ready.Set(); };
+                Application.Run(top);
+            });
+            ui.SetApartmentState(ApartmentState.STA);
+            ui.Start();
+            Assert.True(ready.WaitOne(10000));
+
+            ModelessMessageBox.M_FormTop = top;
+            try
+            {
+                ModelessMessageBox.Show("No dial tone", "Modem");
+                Assert.Equal(uiThread, shownOn);
+            }
+            finally
+            {
+                ModelessMessageBox.M_FormTop = null;
+                top.Invoke(new MethodInvoker(top.Close));
+                ui.Join(5000);
+            }
+        }
+    }
+}
