@@ -13,18 +13,22 @@ namespace Valmebex.Tests.CommonData
         {
             ThreadMessageQueue<FTPMessage> queue = new ThreadMessageQueue<FTPMessage>();
             FTPMessage message = new FTPMessage("A100", "RESET", "XiLog");
+            queue.Put(message);
+            queue.Put(message);
+            Assert.Equal(1, queue.Count);
+            Assert.Same(message, queue.Get(false));
+            Assert.Null(queue.Get(false));
+
+            FTPMessage later = new FTPMessage("A100", "READ", "XiLog");
             FTPMessage received = null;
             Thread reader = new Thread(() => received = queue.Get(true));
             reader.Start();
-
-            queue.Put(message);
-            queue.Put(message);
+            Thread.Sleep(100);
+            queue.Put(later);
             Assert.True(reader.Join(5000));
-            Assert.Same(message, received);
-            Assert.Equal(0, queue.Count);
-            Assert.Null(queue.Get(false));
-            Assert.Equal("RESET", message.Content);
-            Assert.Equal(5, message.Size);
+            Assert.Same(later, received);
+            Assert.Equal("READ", later.Content);
+            Assert.Equal(4, later.Size);
         }
 
         [Fact]
