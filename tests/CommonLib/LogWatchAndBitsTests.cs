@@ -171,6 +171,27 @@ namespace Valmebex.Tests.CommonLib
             Assert.Equal((int)value, BitConverterEx.GetBitField(BitConverter.GetBytes(field), (int)start, (int)count, false, 0));
         }
 
+        [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential)]
+        public struct Reading
+        {
+            public int Channel;
+            public float Value;
+            public uint Time;
+        }
+
+        [Fact]
+        public void StructsBecomeBytesAndBack()
+        {
+            object reading = new Reading { Channel = 3, Value = 12.5f, Time = 1000 };
+            byte[] bytes = new byte[12];
+            Assert.Equal(12, BitConverterEx.GetBytes(ref reading, bytes, 0));
+            Assert.Equal(3, BitConverter.ToInt32(bytes, 0));
+
+            object copy = new Reading();
+            BitConverterEx.ToObject(bytes, 0, ref copy);
+            Assert.Equal(reading, copy);
+        }
+
         [Theory]
         [InlineData("2024-03-03 15:20:00", "2024-02-26")] // Sunday
         [InlineData("2024-03-06 15:20:00", "2024-03-04")] // Wednesday

@@ -118,6 +118,30 @@ namespace Valmebex.Tests.CommonLib
         }
 
         [Fact]
+        public void ASelectionRectangleIsFocusedAndMovedWithTheMouse()
+        {
+            using (Form form = new Form { ClientSize = new Size(200, 200) })
+            {
+                form.Show();
+                ResizeableSelectionRect selection = new ResizeableSelectionRect(form, new Rectangle(40, 40, 50, 30));
+                bool entered = false;
+                ResizeableSelectionRect.ResizeEventArgs resized = null;
+                selection.Enter += (sender, e) => entered = true;
+                selection.Resized += (sender, e) => resized = e;
+
+                Raise(form, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 60, 55, 0));
+                Assert.True(entered && selection.Focused);
+                Raise(form, "OnMouseMove", new MouseEventArgs(MouseButtons.None, 0, 60, 55, 0));
+                Raise(form, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 60, 55, 0));
+                Raise(form, "OnMouseMove", new MouseEventArgs(MouseButtons.Left, 0, 80, 65, 0));
+                Raise(form, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, 80, 65, 0));
+
+                Assert.Equal(new Rectangle(60, 50, 50, 30), selection.Bounds);
+                Assert.Equal(new Size(20, 10), resized.LocationDelta);
+            }
+        }
+
+        [Fact]
         public void AShownControlIsCaptured()
         {
             using (Form form = new Form { ClientSize = new Size(120, 80) })

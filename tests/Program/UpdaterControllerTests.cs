@@ -122,10 +122,7 @@ namespace Valmebex.Tests.Program
             using (Wizard wizard = new Wizard(ThreeChannelModem))
             {
                 wizard.Loggers.PlugIn("one", "A100", siteName: "Reservoir", application: "1.40");
-                wizard.StartAtStep1(1);
-                SelectedFirmwarePage page = wizard.ChooseFolder();
-                page.SelectedFirmwareVersion = page.AvailableFirmware[0];
-                wizard.Next();
+                SelectedFirmwarePage page = ReviewFirstFirmware(wizard);
 
                 Review review = wizard.Page<Review>();
                 Assert.Equal(new[] { "Reservoir", "A100", "1.40", "2.10" }, review.Properties.Select(p => p.Value).ToArray());
@@ -136,12 +133,21 @@ namespace Valmebex.Tests.Program
             }
         }
 
-        static Upgrade StartUpgrade(Wizard wizard)
+        /// <summary>
+        /// Goes from the start to the review of the first firmware listed
+        /// </summary>
+        static SelectedFirmwarePage ReviewFirstFirmware(Wizard wizard)
         {
             wizard.StartAtStep1(1);
             SelectedFirmwarePage page = wizard.ChooseFolder();
             page.SelectedFirmwareVersion = page.AvailableFirmware[0];
             wizard.Next();
+            return page;
+        }
+
+        static Upgrade StartUpgrade(Wizard wizard)
+        {
+            ReviewFirstFirmware(wizard);
             wizard.Next();
             return wizard.Page<Upgrade>();
         }
@@ -179,10 +185,7 @@ namespace Valmebex.Tests.Program
             using (Wizard wizard = new Wizard(ThreeChannelModem))
             {
                 wizard.Loggers.PlugIn("one", "A100");
-                wizard.StartAtStep1(1);
-                SelectedFirmwarePage page = wizard.ChooseFolder();
-                page.SelectedFirmwareVersion = page.AvailableFirmware[0];
-                wizard.Next();
+                ReviewFirstFirmware(wizard);
                 File.Delete(Path.Combine(wizard.FirmwareFolder, ThreeChannelModem));
                 wizard.Next();
                 Upgrade upgrade = wizard.Page<Upgrade>();

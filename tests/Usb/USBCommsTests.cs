@@ -61,5 +61,49 @@ namespace Valmebex.Tests.Usb
                 }
             }
         }
+
+        [Fact]
+        public void TheSessionReportsRawWritesEchoesAndSimulatedOutput()
+        {
+            using (StandInLoggers loggers = new StandInLoggers())
+            {
+                loggers.PlugIn("one", "A100");
+                USBComms comms = new USBComms(LoggerInterface, "ffff", "0001");
+                comms.Start();
+                try
+                {
+                    Assert.True(StandInLoggers.WaitFor(() => comms.Devices.Count == 1));
+                    USBDevice session = comms.Devices[0];
+                    List<InputReceivedEventArgs> activity = new List<InputReceivedEventArgs>();
+                    string response = null;
+                    session.Activity += (sender, e) => { lock (activity) activity.Add(e); };
+                    session.ResponseReceived += (sender, e) => { if (e.Data.Length > 0) response = e.Data; };
+
+                    session.SimulateEcho("hello");
+                    session.SimulateOutput("12.5", false);
+                    long sent = 0;
+                    Assert.True(session.WriteToDefaultPipe(USBDevice.Encoding.GetBytes("#FLIST d\r"), ref sent));
+                    Assert.Equal(9, sent);
+                    Assert.True(StandInLoggers.WaitFor(() => response != null));
+                    Assert.Equal("#FLIST d\r\nOK", response);
+
+                    lock (activity)
+                    {
+                        Assert.Contains(activity, e => e.Type == OutputType.Echo && e.Data == "hello" && !e.FromDevice);
+                        Assert.Contains(activity, e => e.Type == OutputType.Data && e.Data == "12.5" && !e.FromDevice);
+                        Assert.Contains(activity, e => e.Type == OutputType.Prompt && e.FromDevice);
+                    }
+
+                    session.PauseRead();
+                    Assert.True(session.IsReadPaused);
+                    session.ResumeRead();
+                    Assert.False(session.IsReadPaused);
+                }
+                finally
+                {
+                    comms.Stop();
+                }
+            }
+        }
     }
 }
