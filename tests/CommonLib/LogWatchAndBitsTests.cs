@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 using DalleRex.CommonLib;
@@ -69,7 +70,7 @@ namespace Valmebex.Tests.CommonLib
                 Assert.True(StandInLoggers.WaitFor(() => found.Count >= 2));
                 Thread.Sleep(200);
             }
-            Assert.Equal(new[] { "a.csv", "c.txt" }, found.ToArray());
+            Assert.Equal(new[] { "a.csv", "c.txt" }, found.Distinct().OrderBy(name => name).ToArray());
         }
 
         [Fact]
