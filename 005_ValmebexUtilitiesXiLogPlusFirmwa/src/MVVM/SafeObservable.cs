@@ -74,7 +74,13 @@ namespace Valmebex.MVVM
 
         public void RemoveAt(int index)
         {
-            Remove(this[index]);
+            T item;
+            lock (m_Lock)
+            {
+                item = m_Items[index];
+                m_Items.RemoveAt(index);
+            }
+            Raise(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, item, index));
         }
 
         public void Clear()

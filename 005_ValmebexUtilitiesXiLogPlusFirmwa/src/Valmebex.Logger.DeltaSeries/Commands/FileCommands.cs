@@ -7,20 +7,15 @@ using Valmebex.Logger.DeltaSeries.Fields;
 namespace Valmebex.Logger.DeltaSeries.Commands
 {
     /// <summary>
-    /// Deletes FilePath from the logger's file store
+    /// A command on one file of the logger's file store, named by FilePath
     /// </summary>
-    public class FileDelete : DeltaCommand
+    public abstract class FileCommand : DeltaCommand
     {
         public readonly DeltaField<string> FilePath = new DeltaField<string>("FilePath");
 
-        public FileDelete(string prefix, string area)
+        protected FileCommand(string prefix, string area)
             : base(prefix, area)
         {
-        }
-
-        protected override string Mnemonic
-        {
-            get { return "FDEL"; }
         }
 
         protected override string Arguments
@@ -30,13 +25,27 @@ namespace Valmebex.Logger.DeltaSeries.Commands
     }
 
     /// <summary>
+    /// Deletes FilePath from the logger's file store
+    /// </summary>
+    public class FileDelete : FileCommand
+    {
+        public FileDelete(string prefix, string area)
+            : base(prefix, area)
+        {
+        }
+
+        protected override string Mnemonic
+        {
+            get { return "FDEL"; }
+        }
+    }
+
+    /// <summary>
     /// Writes a file to the logger's file store: the raw bytes that follow the line, up to the first 0 byte, are its
     /// content, and a lone 0 byte ends it
     /// </summary>
-    public class FileWrite : DeltaCommand
+    public class FileWrite : FileCommand
     {
-        public readonly DeltaField<string> FilePath = new DeltaField<string>("FilePath");
-
         public FileWrite(string prefix, string area, string path)
             : base(prefix, area)
         {
@@ -46,11 +55,6 @@ namespace Valmebex.Logger.DeltaSeries.Commands
         protected override string Mnemonic
         {
             get { return "FWRITE"; }
-        }
-
-        protected override string Arguments
-        {
-            get { return FilePath.Value; }
         }
     }
 
