@@ -526,7 +526,7 @@ namespace Valmebex.Communications.USB
         }
 
         /// <summary>
-        /// Stops first only if the device is still connected, stores the new handle, restarts the
+        /// Stops first only if the device is still connected, stores the new handle, picks the device's pipes again, restarts the
         /// loops and then raises Reconnected on the caller's thread.
         /// </summary>
         public void Reconnect(IntPtr newHandle)
@@ -536,6 +536,11 @@ namespace Valmebex.Communications.USB
                 Stop();
             }
             m_Handle = newHandle;
+            // The pipes of the closed handle no longer work, so the default pipes are picked again
+            m_WinUSBDevice.RequeryDeviceInformation();
+            DefaultReadPipe = null;
+            DefaultWritePipe = null;
+            DetectDefaultEndPoints();
             Start();
             if (m_ReconnectedDelegate != null)
             {
@@ -554,7 +559,7 @@ namespace Valmebex.Communications.USB
         }
         
         /// <summary>
-        /// Does nothing while ReadLoop is still running. Otherwise it sets IsRunning before
+        /// Does nothing while ReadLoop is still running. Otherwise it sets IsRunning and IsConnected before
         /// starting the loops, since both exit at once when it is false, and it queues a new drain
         /// loop on every call.
         /// </summary>
@@ -563,9 +568,10 @@ namespace Valmebex.Communications.USB
             if (!m_IsReading)
             {
                 IsRunning = true;
-                if (m_InputThread == null)
+                IsConnected = true;
+                if (m_InputThread == null || !m_InputThread.IsAlive)
                 {
-                    // The thread object is created only once and reused on later calls.
+                    // A thread that has ended cannot be started again, so each restart gets a new one.
                     m_InputThread = new Thread(new ThreadStart(ReadLoop));
                 }
                 this.StartQueueLoop();

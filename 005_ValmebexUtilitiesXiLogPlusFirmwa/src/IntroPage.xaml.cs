@@ -8,7 +8,7 @@ namespace Valmebex.Utilities.XiLogPlus.FirmwareUpdater
         public IntroPage(IUpdaterController controller)
             : base(controller)
         {
-            DisplayBack = false;
+            ShowBack = false;
         }
     }
 }

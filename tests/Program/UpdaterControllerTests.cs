@@ -22,7 +22,7 @@ namespace Valmebex.Tests.Program
                 UpdaterController controller = wizard.Start();
 
                 Assert.IsType<IntroPage>(controller.CurrentPage);
-                Assert.False(controller.CurrentPage.DisplayBack);
+                Assert.False(controller.CurrentPage.ShowBack);
                 Assert.Equal(Resources.Command_Next, controller.NextCommand.DisplayName);
                 Assert.True(StandInLoggers.WaitFor(() => controller.ConnectedLoggerCount == 1));
                 Assert.Equal("A100", controller.ConnectedLoggers[0].Config.LoggerInformation.SerialNumber.Value);

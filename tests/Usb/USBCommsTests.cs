@@ -63,6 +63,43 @@ namespace Valmebex.Tests.Usb
         }
 
         [Fact]
+        public void ASessionReconnectsToTheDevicePluggedBackIn()
+        {
+            using (StandInLoggers loggers = new StandInLoggers())
+            {
+                loggers.PlugIn("one", "A100");
+                USBComms comms = new USBComms(LoggerInterface, "ffff", "0001");
+                comms.Start();
+                try
+                {
+                    Assert.True(StandInLoggers.WaitFor(() => comms.Devices.Count == 1));
+                    USBDevice session = comms.Devices[0];
+                    bool lost = false, reconnected = false;
+                    string response = null;
+                    session.Disconnected += d => lost = true;
+                    session.Reconnected += d => reconnected = true;
+                    session.ResponseReceived += (sender, e) => { if (e.Data.Length > 0) response = e.Data; };
+                    loggers.PullOut("one");
+                    Assert.True(StandInLoggers.WaitFor(() => lost));
+                    loggers.PlugIn("one", "A100");
+
+                    Assert.True(session.WinUSBDevice.ReopenDevice());
+                    session.Reconnect(session.WinUSBDevice.Handle);
+                    Assert.True(reconnected);
+                    Assert.True(session.IsConnected);
+                    Assert.True(session.SendAsync("#INFO"));
+                    Assert.True(StandInLoggers.WaitFor(() => response != null));
+                    Assert.StartsWith("#INFO\r\n", response);
+                    Assert.EndsWith("OK", response);
+                }
+                finally
+                {
+                    comms.Stop();
+                }
+            }
+        }
+
+        [Fact]
         public void TheSessionReportsRawWritesEchoesAndSimulatedOutput()
         {
             using (StandInLoggers loggers = new StandInLoggers())
