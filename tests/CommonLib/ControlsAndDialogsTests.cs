@@ -69,6 +69,55 @@ namespace Valmebex.Tests.CommonLib
         }
 
         [Fact]
+        public void TheDigitalTimersDigitsAndColonsFitTheControl()
+        {
+            using (Form form = new Form())
+            {
+                DigitalTimerCtrl timer = new DigitalTimerCtrl { Size = new Size(354, 70) };
+                form.Controls.Add(timer);
+                form.Show();
+                timer.NumberColor = Color.Lime;
+                timer.Time = new TimeSpan(12, 34, 59);
+                AssertDigitsAndColonsFit(timer);
+                timer.Size = new Size(500, 120);
+                AssertDigitsAndColonsFit(timer);
+            }
+        }
+
+        static void AssertDigitsAndColonsFit(DigitalTimerCtrl timer)
+        {
+            DigitalDisplay[] colons = (DigitalDisplay[])typeof(DigitalTimerCtrl).GetField("m_ColonDisplay", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(timer);
+            using (Bitmap drawn = Snapshot(timer))
+            using (Graphics g = Graphics.FromImage(drawn))
+            {
+                foreach (DigitalDisplay colon in colons)
+                    colon.DrawColon(g, ColonType.Rectangular, true);
+                // The lit columns form eight groups, 1 2 : 3 4 : 5 9, none cut off at an edge
+                int groups = 0, top = drawn.Height, bottom = 0, right = 0;
+                bool inGroup = false;
+                for (int x = 0; x < drawn.Width; x++)
+                {
+                    bool lit = false;
+                    for (int y = 0; y < drawn.Height; y++)
+                        if (drawn.GetPixel(x, y).ToArgb() == Color.Lime.ToArgb())
+                        {
+                            lit = true;
+                            top = Math.Min(top, y);
+                            bottom = Math.Max(bottom, y);
+                            right = x;
+                        }
+                    if (lit && !inGroup)
+                        groups++;
+                    inGroup = lit;
+                }
+                Assert.Equal(8, groups);
+                Assert.InRange(top, 4, drawn.Height / 4);
+                Assert.InRange(bottom, drawn.Height * 3 / 4, drawn.Height - 5);
+                Assert.InRange(right, drawn.Width / 2, drawn.Width - 5);
+            }
+        }
+
+        [Fact]
         public void TheAnalogueClockShowsItsTimeAndHands()
         {
             using (Form form = new Form())

@@ -96,9 +96,12 @@ namespace Valmebex.Tests.CommonLib
             Assert.Equal("07700900123", number.ToLocalFormat("+44", "+447700900123"));
             Assert.Equal("07700900123", number.ToLocalFormat("+44", "00447700900123"));
 
-            number.SetNumber("07700900123");
-            Assert.Equal("07700900123", number.LocalNumber);
-            Assert.Equal("+447700900123", number.InternationalNumber);
+            foreach (string written in new[] { "07700900123", "00447700900123", "+447700900123" })
+            {
+                number.SetNumber(written);
+                Assert.Equal("07700900123", number.LocalNumber);
+                Assert.Equal("+447700900123", number.InternationalNumber);
+            }
         }
 
         [Fact]

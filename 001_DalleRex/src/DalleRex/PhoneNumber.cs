@@ -2,7 +2,7 @@
  * Holds one phone number together with a dialing code whose CountryCode, NDD and IDD strings drive
  * every conversion between local and international forms. The string constructor picks the dialing
  * code from a settings object's SelectedDialingCode through the shared static DialingCodes list.
- * It then strips a leading country code, NDD or IDD so only the rest is stored, and LocalNumber
+ * It then strips a leading country code, IDD or NDD so only the rest is stored, and LocalNumber
  * and InternationalNumber add a prefix back on read. The parameterless constructor leaves the
  * dialing code unset, so SelectedDialingCode must be assigned before SetNumber or any property
  * that reads it. ToInternationalFormat and ToLocalFormat ignore the stored number and convert only
@@ -91,15 +91,10 @@ namespace DalleRex
                         phoneNumber = phoneNumber.TrimStart(countrycode.ToCharArray());
                     }
                 }
-                else if (m_DialingCode.NDD != "" && phoneNumber.StartsWith(m_DialingCode.NDD))
-                {
-                    // A leading NDD alone, e.g. NDD "0" turns "01234" into "1234".
-                    phoneNumber = phoneNumber.TrimStart(m_DialingCode.NDD.ToCharArray());
-                }
                 else if (m_DialingCode.IDD != "" && phoneNumber.StartsWith(m_DialingCode.IDD))
                 {
-                    // Reached only when none of the earlier prefixes matched; the IDD characters
-                    // are removed, then a bare country code that follows them.
+                    // Tried before the NDD, which is often the IDD's first character; the IDD
+                    // characters are removed, then a bare country code that follows them.
                     phoneNumber = phoneNumber.TrimStart(m_DialingCode.IDD.ToCharArray());
 
                     string countrycode = m_DialingCode.CountryCode.Remove(0, 1);
@@ -108,6 +103,11 @@ namespace DalleRex
                     {
                         phoneNumber = phoneNumber.TrimStart(countrycode.ToCharArray());
                     }
+                }
+                else if (m_DialingCode.NDD != "" && phoneNumber.StartsWith(m_DialingCode.NDD))
+                {
+                    // A leading NDD when no IDD leads, e.g. NDD "0" turns "01234" into "1234".
+                    phoneNumber = phoneNumber.TrimStart(m_DialingCode.NDD.ToCharArray());
                 }
 
                 return phoneNumber;

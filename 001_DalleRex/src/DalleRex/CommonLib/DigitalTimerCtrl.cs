@@ -74,7 +74,7 @@ namespace DalleRex.CommonLib {
 			//
 			int iMargin = 8;	// возвращает размер свободного места по периметру дисплея
 
-			int width  = (int) (rect.Width  / 5.5);
+			int width  = (int) (rect.Width  / 7.0); // six digits and two colons of a third of a digit, with the gaps
 			int height = (int)(rect.Height / 2.0); // делим высоту пополам
 
 			width  -= iMargin;
@@ -84,7 +84,7 @@ namespace DalleRex.CommonLib {
 			// Width of whole digit.
 			int digitw = width;
 			// Height of a digit.
-			int digith = 2 * digitw;
+			int digith = 2 * height;
 			// Width of colon area
 			int colonw = digitw / 3;
 
