@@ -177,7 +177,7 @@ namespace DalleRex.CommonData
 
             days += Convert.ToInt32(objCurDateTime.Day - 1);
 
-            untLoggerTime = Convert.ToUInt32(days << 17);
+            untLoggerTime = Convert.ToUInt32(days) << 17;
             untLoggerTime += Convert.ToUInt32(lngSeconds);
             return untLoggerTime;
         }
@@ -188,7 +188,7 @@ namespace DalleRex.CommonData
             int e = Convert.ToInt32(a_lngJulTime / 86400);
 
 
-            untLoggerTime = Convert.ToUInt32(e << 17);
+            untLoggerTime = Convert.ToUInt32(e) << 17;
             untLoggerTime += Convert.ToUInt32(a_lngJulTime % 86400);
 
             return untLoggerTime;

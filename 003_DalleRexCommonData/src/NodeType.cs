@@ -38,7 +38,7 @@ namespace DalleRex.CommonData
         }
         static protected BaseNode Create(System.Type reflectionType, string name, BaseNode parent, bool isExpanded)
         {
-            BaseNode bn = Activator.CreateInstance(reflectionType, name, parent) as BaseNode;
+            BaseNode bn = Activator.CreateInstance(reflectionType, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic, null, new object[] { name, parent }, null) as BaseNode;
             bn.IsExpanded = isExpanded;
             if (bn.Parent != null)
             {

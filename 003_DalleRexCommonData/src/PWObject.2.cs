@@ -263,7 +263,7 @@ namespace DalleRex.CommonData
 
         public PWObject SelectChild(PredicateDelegate Predicate)
         {
-            foreach (PWObject pwObject in m_Children)
+            foreach (PWObject pwObject in Children)
             {
                 if (Predicate(pwObject))
                     return pwObject;
@@ -273,7 +273,7 @@ namespace DalleRex.CommonData
 
         private void SelectChildren(PredicateDelegate Predicate, bool bDerivedSites, List<PWObject> list)
         {
-            ArrayList children = bDerivedSites ? IsLoggingFunction() ? (Parent as PWObject).m_ForwardDerivedSites : m_ForwardDerivedSites : m_Children;
+            ArrayList children = bDerivedSites ? IsLoggingFunction() ? (Parent as PWObject).m_ForwardDerivedSites : m_ForwardDerivedSites : Children;
             
             foreach (PWObject pwObject in children)
             {

@@ -43,6 +43,7 @@ namespace DalleRex.CommonData
 			Int16[] MaxdBLevel, Int16 [] CNV)
 			:base (dtEventTime)
 		{
+			EventType = EventType.Alarm;
 			LoggerNumber = strLoggerNumber;
 			AlarmType = strAlarmType;
 			LeakageConfidenceFactor = shtLeakageConfidenceFactor;

@@ -33,7 +33,7 @@ namespace DalleRex.CommonData
             m_Callback = callback;
 
             if (parent != null)
-                parent.m_Children.Add(this);
+                parent.Children.Add(this);
         }
 
         protected override string GetLongName()

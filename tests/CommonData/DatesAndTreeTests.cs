@@ -73,6 +73,49 @@ namespace Valmebex.Tests.CommonData
         }
 
         [Fact]
+        public void TreesWithLeavesAreSearched()
+        {
+            PWObject root = PWObject.Create(ObjectType.Root, "All", null);
+            PWObject north = PWObject.Create(ObjectType.Group, "North", root);
+            PWObject south = PWObject.Create(ObjectType.Group, "South", root);
+            PWObject reservoir = PWObject.Create(ObjectType.Site, "Reservoir", north);
+            PWObject.Create(ObjectType.LoggedData, "Flow", reservoir);
+            PWObject pump = PWObject.Create(ObjectType.Site, "Pump", south);
+            reservoir.SetCoordinates(new ValmebexPoint(2, 10));
+            pump.SetCoordinates(new ValmebexPoint(4, 20));
+
+            Assert.Equal(new[] { reservoir, pump }, root.GetLoggers());
+            Assert.Equal(new[] { north, south }, root.Select(o => o.DataObjectType == ObjectType.Group, false));
+            Assert.Same(reservoir, north.SelectChild(o => o.Name == "Reservoir"));
+            ValmebexPoint centre = root.GetMapCentre();
+            Assert.Equal(3, centre.m_x);
+            Assert.Equal(15, centre.m_y);
+
+            RemotePWObject group = new RemotePWObject(null, ObjectType.Group, "East", null, null);
+            RemotePWObject site = new RemotePWObject(null, ObjectType.Site, "Tower", group, null);
+            RemotePWObject channel = new RemotePWObject(null, ObjectType.LoggedData, "Level", site, null);
+            Assert.Equal(new object[] { site }, group.Children.ToArray());
+            Assert.Equal(new object[] { channel }, site.Children.ToArray());
+        }
+
+        [Fact]
+        public void NodesAreCreatedUnderTheirParents()
+        {
+            GroupNode group = GroupNode.Create("North", null, true);
+            SubGroupNode area = SubGroupNode.Create("Hill", group, false);
+            SiteNode site = SiteNode.Create("Reservoir", area, false, new System.IO.FileInfo("reservoir.xml"));
+            EventNode events = EventNode.Create("Events", site, false, null);
+
+            Assert.True(group.IsExpanded);
+            Assert.True(group.ChildExists(area));
+            Assert.True(area.ChildExists(site));
+            Assert.True(site.ChildExists(events));
+            Assert.Same(site, events.Parent);
+            Assert.Equal(BaseNode.NodeType.Site, site.Type);
+            Assert.Equal("reservoir.xml", site.FileLocation.Name);
+        }
+
+        [Fact]
         public void TreeNodesSortByObjectTypeThenName()
         {
             PWObject root = PWObject.Create(ObjectType.Root, "All", null);
