@@ -80,7 +80,7 @@ namespace Valmebex.Tests.Usb
                     session.Reconnected += d => reconnected = true;
                     session.ResponseReceived += (sender, e) => { if (e.Data.Length > 0) response = e.Data; };
                     loggers.PullOut("one");
-                    Assert.True(StandInLoggers.WaitFor(() => lost));
+                    Assert.True(StandInLoggers.WaitFor(() => lost && !session.IsConnected));
                     loggers.PlugIn("one", "A100");
 
                     Assert.True(session.WinUSBDevice.ReopenDevice());
