@@ -51,7 +51,7 @@ namespace Valmebex.Tests.CommonLib
         }
 
         [Fact]
-        public void TheDigitalTimerCountsAndDrawsItsDigits()
+        public void TheDigitalTimerCountsAndDrawsItsDigitsInsideItself()
         {
             using (Form form = new Form())
             {
@@ -65,18 +65,7 @@ namespace Valmebex.Tests.CommonLib
                 timer.Step();
                 Assert.True(Shows(Snapshot(timer), Color.Lime));
                 Assert.Equal(Color.Lime, timer.NumberColor);
-            }
-        }
 
-        [Fact]
-        public void TheDigitalTimersDigitsAndColonsFitTheControl()
-        {
-            using (Form form = new Form())
-            {
-                DigitalTimerCtrl timer = new DigitalTimerCtrl { Size = new Size(354, 70) };
-                form.Controls.Add(timer);
-                form.Show();
-                timer.NumberColor = Color.Lime;
                 timer.Time = new TimeSpan(12, 34, 59);
                 AssertDigitsAndColonsFit(timer);
                 timer.Size = new Size(500, 120);

@@ -62,8 +62,10 @@ namespace Valmebex.Tests.Usb
             }
         }
 
-        [Fact]
-        public void ASessionReconnectsToTheDevicePluggedBackIn()
+        /// <summary>
+        /// Runs use on the session that USBComms opens for one stand-in logger, "one"
+        /// </summary>
+        static void WithOneSession(Action<StandInLoggers, USBDevice> use)
         {
             using (StandInLoggers loggers = new StandInLoggers())
             {
@@ -73,24 +75,7 @@ namespace Valmebex.Tests.Usb
                 try
                 {
                     Assert.True(StandInLoggers.WaitFor(() => comms.Devices.Count == 1));
-                    USBDevice session = comms.Devices[0];
-                    bool lost = false, reconnected = false;
-                    string response = null;
-                    session.Disconnected += d => lost = true;
-                    session.Reconnected += d => reconnected = true;
-                    session.ResponseReceived += (sender, e) => { if (e.Data.Length > 0) response = e.Data; };
-                    loggers.PullOut("one");
-                    Assert.True(StandInLoggers.WaitFor(() => lost && !session.IsConnected));
-                    loggers.PlugIn("one", "A100");
-
-                    Assert.True(session.WinUSBDevice.ReopenDevice());
-                    session.Reconnect(session.WinUSBDevice.Handle);
-                    Assert.True(reconnected);
-                    Assert.True(session.IsConnected);
-                    Assert.True(session.SendAsync("#INFO"));
-                    Assert.True(StandInLoggers.WaitFor(() => response != null));
-                    Assert.StartsWith("#INFO\r\n", response);
-                    Assert.EndsWith("OK", response);
+                    use(loggers, comms.Devices[0]);
                 }
                 finally
                 {
@@ -100,47 +85,60 @@ namespace Valmebex.Tests.Usb
         }
 
         [Fact]
+        public void ASessionReconnectsToTheDevicePluggedBackIn()
+        {
+            WithOneSession((loggers, session) =>
+            {
+                bool lost = false, reconnected = false;
+                string response = null;
+                session.Disconnected += d => lost = true;
+                session.Reconnected += d => reconnected = true;
+                session.ResponseReceived += (sender, e) => { if (e.Data.Length > 0) response = e.Data; };
+                loggers.PullOut("one");
+                Assert.True(StandInLoggers.WaitFor(() => lost && !session.IsConnected));
+                loggers.PlugIn("one", "A100");
+
+                Assert.True(session.WinUSBDevice.ReopenDevice());
+                session.Reconnect(session.WinUSBDevice.Handle);
+                Assert.True(reconnected);
+                Assert.True(session.IsConnected);
+                Assert.True(session.SendAsync("#INFO"));
+                Assert.True(StandInLoggers.WaitFor(() => response != null));
+                Assert.StartsWith("#INFO\r\n", response);
+                Assert.EndsWith("OK", response);
+            });
+        }
+
+        [Fact]
         public void TheSessionReportsRawWritesEchoesAndSimulatedOutput()
         {
-            using (StandInLoggers loggers = new StandInLoggers())
+            WithOneSession((loggers, session) =>
             {
-                loggers.PlugIn("one", "A100");
-                USBComms comms = new USBComms(LoggerInterface, "ffff", "0001");
-                comms.Start();
-                try
+                List<InputReceivedEventArgs> activity = new List<InputReceivedEventArgs>();
+                string response = null;
+                session.Activity += (sender, e) => { lock (activity) activity.Add(e); };
+                session.ResponseReceived += (sender, e) => { if (e.Data.Length > 0) response = e.Data; };
+
+                session.SimulateEcho("hello");
+                session.SimulateOutput("12.5", false);
+                long sent = 0;
+                Assert.True(session.WriteToDefaultPipe(USBDevice.Encoding.GetBytes("#FLIST d\r"), ref sent));
+                Assert.Equal(9, sent);
+                Assert.True(StandInLoggers.WaitFor(() => response != null));
+                Assert.Equal("#FLIST d\r\nOK", response);
+
+                lock (activity)
                 {
-                    Assert.True(StandInLoggers.WaitFor(() => comms.Devices.Count == 1));
-                    USBDevice session = comms.Devices[0];
-                    List<InputReceivedEventArgs> activity = new List<InputReceivedEventArgs>();
-                    string response = null;
-                    session.Activity += (sender, e) => { lock (activity) activity.Add(e); };
-                    session.ResponseReceived += (sender, e) => { if (e.Data.Length > 0) response = e.Data; };
-
-                    session.SimulateEcho("hello");
-                    session.SimulateOutput("12.5", false);
-                    long sent = 0;
-                    Assert.True(session.WriteToDefaultPipe(USBDevice.Encoding.GetBytes("#FLIST d\r"), ref sent));
-                    Assert.Equal(9, sent);
-                    Assert.True(StandInLoggers.WaitFor(() => response != null));
-                    Assert.Equal("#FLIST d\r\nOK", response);
-
-                    lock (activity)
-                    {
-                        Assert.Contains(activity, e => e.Type == OutputType.Echo && e.Data == "hello" && !e.FromDevice);
-                        Assert.Contains(activity, e => e.Type == OutputType.Data && e.Data == "12.5" && !e.FromDevice);
-                        Assert.Contains(activity, e => e.Type == OutputType.Prompt && e.FromDevice);
-                    }
-
-                    session.PauseRead();
-                    Assert.True(session.IsReadPaused);
-                    session.ResumeRead();
-                    Assert.False(session.IsReadPaused);
+                    Assert.Contains(activity, e => e.Type == OutputType.Echo && e.Data == "hello" && !e.FromDevice);
+                    Assert.Contains(activity, e => e.Type == OutputType.Data && e.Data == "12.5" && !e.FromDevice);
+                    Assert.Contains(activity, e => e.Type == OutputType.Prompt && e.FromDevice);
                 }
-                finally
-                {
-                    comms.Stop();
-                }
-            }
+
+                session.PauseRead();
+                Assert.True(session.IsReadPaused);
+                session.ResumeRead();
+                Assert.False(session.IsReadPaused);
+            });
         }
     }
 }
