@@ -34,7 +34,7 @@ typedef int BOOL;
 #define WAIT_TIMEOUT 258
 #define WAIT_FAILED 0xFFFFFFFFu
 
-enum kind { FILE_HANDLE = 1, FIND_HANDLE, EVENT_HANDLE, PEN_OBJECT, STOCK_OBJECT, DC_OBJECT, MENU_OBJECT };
+enum kind { FILE_HANDLE = 1, FIND_HANDLE, EVENT_HANDLE, PEN_OBJECT, STOCK_OBJECT, DC_OBJECT, MENU_OBJECT, LIBRARY_OBJECT };
 
 typedef struct object {
     enum kind kind;
@@ -61,7 +61,6 @@ static pthread_cond_t signalled = PTHREAD_COND_INITIALIZER;
 static dc_state *dcs;
 static window_menu *menus;
 static object stock[20];
-static int libraries;
 
 static object *new_object(enum kind kind)
 {
@@ -182,7 +181,7 @@ typedef struct {
     uint32_t created_low, created_high, accessed_low, accessed_high, written_low, written_high;
     uint32_t size_high, size_low;
     int32_t reserved0, reserved1;
-    char name[256];
+    char name[260];
     char alternate[14];
 } find_data;
 
@@ -327,22 +326,28 @@ BOOL CloseHandle(void *handle)
 
 /* ---- kernel32: libraries ---- */
 
-int LoadLibraryEx(const char *name, int file, int flags)
+void *LoadLibraryEx(const char *name, int file, int flags)
 {
-    pthread_mutex_lock(&lock);
-    int id = ++libraries;
-    pthread_mutex_unlock(&lock);
-    return id;
+    return new_object(LIBRARY_OBJECT);
 }
 
-BOOL FreeLibrary(int library)
+BOOL FreeLibrary(void *library)
 {
-    return library > 0 && library <= libraries;
+    object *o = as(library, LIBRARY_OBJECT);
+    if (!o)
+        return FALSE;
+    o->kind = 0;
+    free(o);
+    return TRUE;
 }
 
 /* ---- comctl32 ---- */
 
-BOOL InitCommonControls(void *controls)
+void InitCommonControls(void)
+{
+}
+
+BOOL InitCommonControlsEx(void *controls)
 {
     return TRUE;
 }

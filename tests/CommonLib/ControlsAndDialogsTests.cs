@@ -178,6 +178,61 @@ namespace Valmebex.Tests.CommonLib
         }
 
         [Fact]
+        public void TheStatusGaugeFillsFromItsStartPoint()
+        {
+            using (Form form = new Form())
+            {
+                StatusControl status = new StatusControl { StartPoint = 50, EndPoint = 150, ShowMarkers = false, Size = new Size(240, 60) };
+                status.AnimationStyle = StatusControl.StyleLeftToRight;
+                form.Controls.Add(status);
+                form.Show();
+                status.StatusPosition = 100;
+
+                Bitmap bitmap = Snapshot(status);
+                double filled = 0;
+                for (int y = 0; y < bitmap.Height; y++)
+                {
+                    int lime = 0, white = 0;
+                    for (int x = 0; x < bitmap.Width; x++)
+                    {
+                        int argb = bitmap.GetPixel(x, y).ToArgb();
+                        if (argb == Color.LimeGreen.ToArgb()) lime++;
+                        else if (argb == Color.White.ToArgb()) white++;
+                    }
+                    if (lime > 0)
+                        filled = Math.Max(filled, (double)lime / (lime + white));
+                }
+                Assert.InRange(filled, 0.4, 0.6);
+            }
+        }
+
+        [Fact]
+        public void OptionsPagesAreDockedAndRemovedWhereverTheyStand()
+        {
+            using (Form form = new Form())
+            {
+                PropertiesControl options = new PropertiesControl();
+                form.Controls.Add(options);
+                form.Show();
+                options.DockFillPages = true;
+                Assert.True(options.DockFillPages);
+
+                TreeNode comms = options.AddCategory("Comms");
+                TreeNode modem = options.AddCategory("Modem", comms);
+                TreeNode sms = options.AddCategory("SMS", comms);
+                Control dialling = options.AddPage(modem, new Panel { Text = "Dialling" });
+                Control network = options.AddPage(sms, new Panel { Text = "Network" });
+                Assert.Equal(DockStyle.Fill, network.Dock);
+
+                options.RemovePage(network);
+                Assert.Empty(sms.Nodes);
+                options.RemoveCategory(sms);
+                Assert.Equal(new[] { modem }, comms.Nodes.Cast<TreeNode>().ToArray());
+                Assert.Same(dialling, modem.Nodes[0].Tag);
+            }
+        }
+
+        [Fact]
         public void TheMessageListShowsItsMessagesLineByLine()
         {
             using (ListMsgBox box = new ListMsgBox(true, "Import"))

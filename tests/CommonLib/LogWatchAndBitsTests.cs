@@ -55,6 +55,34 @@ namespace Valmebex.Tests.CommonLib
         }
 
         [Fact]
+        public void AnApplicationLogThatCannotOpenItsFileGoesOnWithTheNextMessage()
+        {
+            ApplicationLog log = ApplicationLog.Instance;
+            log.Location = m_Folder;
+            string today = Path.Combine(m_Folder, DateTime.Now.ToLongDateString() + ".log");
+            Directory.CreateDirectory(today);
+            List<string> arrived = new List<string>();
+            ApplicationLog.NewMessageArrivedDel handler = (type, time, message) => { lock (arrived) arrived.Add(type + ":" + message); };
+            log.NewMessageArrived += handler;
+            try
+            {
+                log.Message(DateTime.Now, "Info", "Logger read");
+                Assert.True(StandInLoggers.WaitFor(() => arrived.Count > 0));
+                Thread.Sleep(500);
+                Assert.Equal(new[] { "Info:Logger read" }, arrived);
+
+                Directory.Delete(today);
+                log.Message(DateTime.Now, "Info", "Modem read");
+                Assert.True(StandInLoggers.WaitFor(() => log.MessageList(10).Count == 1, 5000));
+            }
+            finally
+            {
+                log.NewMessageArrived -= handler;
+            }
+            Assert.Contains("Modem read", (string)log.MessageList(1)[0]);
+        }
+
+        [Fact]
         public void AWatchedFolderReportsNewFilesThatMatchItsFilters()
         {
             List<string> found = new List<string>();
@@ -71,6 +99,23 @@ namespace Valmebex.Tests.CommonLib
                 Thread.Sleep(200);
             }
             Assert.Equal(new[] { "a.csv", "c.txt" }, found.Distinct().OrderBy(name => name).ToArray());
+        }
+
+        [Fact]
+        public void TheFilesAlreadyInAWatchedFolderAreReportedByItsFilters()
+        {
+            File.WriteAllText(Path.Combine(m_Folder, "a.csv"), "1");
+            File.WriteAllText(Path.Combine(m_Folder, "b.dat"), "1");
+            File.WriteAllText(Path.Combine(m_Folder, "c.txt"), "1");
+            List<string> found = new List<string>();
+            using (FileWatchItem watch = new FileWatchItem())
+            {
+                watch.Path = m_Folder;
+                watch.Filters = "*.csv;*.txt";
+                watch.NewFileArrived += (sender, name) => found.Add(Path.GetFileName(name));
+                watch.ExistingFiles();
+            }
+            Assert.Equal(new[] { "a.csv", "c.txt" }, found.OrderBy(name => name).ToArray());
         }
 
         [Fact]
@@ -91,6 +136,34 @@ namespace Valmebex.Tests.CommonLib
 
             Assert.True(Directory.Exists(Path.Combine(m_Folder, "created")));
             Assert.All(found, name => Assert.Equal("a.csv", name));
+        }
+
+        [Fact]
+        public void APolledFolderThatIsRemovedIsLoggedAndPollingGoesOn()
+        {
+            string watched = Path.Combine(m_Folder, "watched");
+            Directory.CreateDirectory(watched);
+            ApplicationLog log = ApplicationLog.Instance;
+            log.Location = m_Folder;
+            List<string> logged = new List<string>();
+            ApplicationLog.NewMessageArrivedDel handler = (type, time, message) => { lock (logged) logged.Add(message); };
+            log.NewMessageArrived += handler;
+            FileWatchItemPoll poll = new FileWatchItemPoll();
+            try
+            {
+                poll.Path = watched;
+                poll.Filters = "*.csv";
+                poll.Interval = 50;
+                poll.NewFileArrived += (sender, name) => { };
+                poll.Started = true;
+                Directory.Delete(watched);
+                Assert.True(StandInLoggers.WaitFor(() => { lock (logged) return logged.Count(m => m.Contains("HuntFiles error")) >= 2; }));
+            }
+            finally
+            {
+                poll.Dispose();
+                log.NewMessageArrived -= handler;
+            }
         }
 
         [Fact]
@@ -140,6 +213,14 @@ namespace Valmebex.Tests.CommonLib
             Assert.True(PWKeyPress.ValidatePhoneNumber('a'));
             Assert.True(PWKeyPress.ValidateFileName('a'));
             Assert.False(PWKeyPress.ValidateFileName('?'));
+
+            // Ctrl+C with nothing selected copies nothing
+            using (TextBox box = new TextBox { Text = "07700900123" })
+            {
+                KeyEventArgs copy = new KeyEventArgs(Keys.Control | Keys.C);
+                Assert.True(PWKeyPress.CopyPasteTextBox(box, copy));
+                Assert.True(copy.Handled);
+            }
         }
 
         [Fact]
@@ -170,6 +251,17 @@ namespace Valmebex.Tests.CommonLib
             BitConverterEx.SetBitFlag(ref field, start, count, value);
             Assert.Equal(expected, field);
             Assert.Equal((int)value, BitConverterEx.GetBitField(BitConverter.GetBytes(field), (int)start, (int)count, false, 0));
+        }
+
+        [Fact]
+        public void SignedBitFlagsTakeNegativeValuesAndTheTopBit()
+        {
+            int field = -1;
+            BitConverterEx.SetBitFlag(ref field, 0, 4, 0);
+            Assert.Equal(-16, field);
+            field = 0;
+            BitConverterEx.SetBitFlag(ref field, 31, 1, 1);
+            Assert.Equal(int.MinValue, field);
         }
 
         [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential)]
@@ -207,6 +299,8 @@ namespace Valmebex.Tests.CommonLib
         {
             Assert.Equal(new DateTime(2024, 3, 4, 15, 15, 0), DateTimeUtilities.RoundDateTimeDown(new DateTime(2024, 3, 4, 15, 22, 41), TimeSpan.FromMinutes(15)));
             Assert.Equal(new DateTime(2024, 3, 1), DateTimeUtilities.RoundDateTimeDown(new DateTime(2024, 3, 20, 15, 22, 41), TimeSpan.FromDays(31)));
+            // ticks below a millisecond, as DateTime.Now carries, go too
+            Assert.Equal(new DateTime(2024, 3, 4, 15, 22, 0), DateTimeUtilities.RoundDateTimeDown(new DateTime(2024, 3, 4, 15, 22, 41, 500).AddTicks(1234), TimeSpan.FromMinutes(1)));
         }
 
         [Fact]
@@ -220,6 +314,9 @@ namespace Valmebex.Tests.CommonLib
             raw.nFileSizeHigh = 1;
             raw.nFileSizeLow = 100000;
             raw.fileName = "data.csv";
+
+            // The native structure's file name holds MAX_PATH characters, before the short name
+            Assert.Equal(44 + 260, System.Runtime.InteropServices.Marshal.OffsetOf(typeof(Win32API.Win32FindData), "alternateFileName").ToInt32());
 
             FindData found = new FindData(raw);
             Assert.Equal(written.ToLocalTime(), found.dtLastWrite);

@@ -1,6 +1,9 @@
 using System;
 using System.Collections;
+using System.Drawing;
+using System.Globalization;
 using System.IO;
+using System.Threading;
 using DalleRex.CommonLib;
 using Valmebex.Utilities;
 using Xunit;
@@ -42,6 +45,27 @@ namespace Valmebex.Tests.CommonLib
             Assert.Equal("secret", reread.Decrypt("Login", "Password", ""));
             Assert.DoesNotContain("secret", File.ReadAllText(reread.FileName));
             Assert.Equal(7, reread.GetInteger("Window", "Missing", 7));
+        }
+
+        [Fact]
+        public void ConfigFileDatesReadBackWhateverTheCulture()
+        {
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                ConfigFile config = new ConfigFile(m_Folder);
+                config.SetDateTime("Window", "Opened", new DateTime(2024, 3, 1, 9, 30, 0));
+                config.SetDate("Window", "Installed", new DateTime(2023, 12, 24));
+
+                Assert.Equal(new DateTime(2024, 3, 1, 9, 30, 0), config.GetDateTime("Window", "Opened", DateTime.MinValue));
+                Assert.Equal(new DateTime(2023, 12, 24), config.GetDateTime("Window", "Installed", DateTime.MinValue));
+                Assert.Equal(new DateTime(2020, 1, 2, 3, 4, 5), config.GetDateTime("Window", "Missing", new DateTime(2020, 1, 2, 3, 4, 5)));
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
 
         [Fact]
@@ -114,6 +138,16 @@ namespace Valmebex.Tests.CommonLib
             Assert.Equal("", strings.GetString("srNoSuchKey"));
             Assert.Equal("1.5", LanguageConversion.NumberSeparator("1,5"));
             Assert.Equal(1.5, LanguageConversion.NumberSeparatorDouble("1,5"));
+        }
+
+        [Fact]
+        public void ImagesAreFoundWhateverTheCaseOfTheirExtension()
+        {
+            Bitmap flag = ResourceManagerEx.GetImage("Flag", typeof(SettingsAndTextTests).Assembly, true);
+            Assert.NotNull(flag);
+            Assert.Equal(new Size(4, 4), flag.Size);
+            Assert.Equal(0, flag.GetPixel(1, 1).A);
+            Assert.Equal(255, flag.GetPixel(0, 0).A);
         }
 
         [Theory]

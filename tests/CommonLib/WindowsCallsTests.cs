@@ -109,6 +109,11 @@ namespace Valmebex.Tests.CommonLib
 
                 Assert.True(finished);
                 Assert.Equal(new Rectangle(10, 10, 100, 80), tracker.Selection);
+
+                // A new band released where it started selects nothing of the last one
+                tracker.TrackRubberBand(form, 30, 30);
+                Raise(form, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, 30, 30, 0));
+                Assert.Equal(new Rectangle(30, 30, 0, 0), tracker.Selection);
             }
         }
 
@@ -138,6 +143,12 @@ namespace Valmebex.Tests.CommonLib
 
                 Assert.Equal(new Rectangle(60, 50, 50, 30), selection.Bounds);
                 Assert.Equal(new Size(20, 10), resized.LocationDelta);
+
+                // A resize handle pressed and released without a drag keeps the rectangle
+                Raise(form, "OnMouseMove", new MouseEventArgs(MouseButtons.None, 0, 113, 83, 0));
+                Raise(form, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 113, 83, 0));
+                Raise(form, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, 113, 83, 0));
+                Assert.Equal(new Rectangle(60, 50, 50, 30), selection.Bounds);
             }
         }
 
@@ -153,6 +164,14 @@ namespace Valmebex.Tests.CommonLib
         }
 
         [Fact]
+        public void ALibraryLoadedIsFreedByItsHandle()
+        {
+            IntPtr library = Win32API.LoadLibraryEx("shell32.dll", 0, 2);
+            Assert.NotEqual(IntPtr.Zero, library);
+            Assert.NotEqual(0, Win32API.FreeLibrary(library));
+        }
+
+        [Fact]
         public void TheFileCopyProgressDialogOpensAndPlaysItsAnimation()
         {
             using (ProgressForm progress = new ProgressForm())
@@ -165,11 +184,48 @@ namespace Valmebex.Tests.CommonLib
         }
 
         [Fact]
+        public void TheFileCopyProgressDialogStepsPerFileAndCancelsOnlyWhenTheUserClosesIt()
+        {
+            using (Form owner = new Form())
+            using (ProgressForm progress = new ProgressForm(3))
+            using (ProgressForm other = new ProgressForm(3))
+            {
+                owner.Show();
+                int cancels = 0;
+                progress.evtCancel += () => cancels++;
+                progress.ShowDialogEx(owner);
+                Assert.Same(owner, progress.Owner);
+
+                progress.UpdateNameOfFile("a.csv");
+                progress.UpdateNameOfFile("b.csv");
+                Assert.Equal(2, AllControls(progress).OfType<ProgressBar>().Single().Value);
+                progress.Increment();
+                Assert.False(progress.Visible);
+                Assert.Equal(0, cancels);
+
+                other.evtCancel += () => cancels++;
+                other.Show();
+                other.Close();
+                Assert.True(other.Visible);
+                Assert.Equal(1, cancels);
+                other.CloseEx();
+                Assert.False(other.Visible);
+                Assert.Equal(1, cancels);
+            }
+        }
+
+        static System.Collections.Generic.IEnumerable<Control> AllControls(Control parent)
+        {
+            return parent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(AllControls(c)));
+        }
+
+        [Fact]
         public void AReportOfTwoPagesIsPrintedWithinThePrintersMargins()
         {
             PrintHelpers report = new PrintHelpers("Flow report") { ShowCurrentPageDetails = true };
             int pages = 0;
             Rectangle bounds = Rectangle.Empty;
+            Bitmap first = null;
             report.PageSetupEvent += (object sender, ref PrintHelpers.PageSetupEventArgs e) => e.NumPages = 2;
             report.PrintReportEvent += (sender, e) =>
             {
@@ -180,17 +236,67 @@ namespace Valmebex.Tests.CommonLib
                 }
             };
             PageSettings settings = new PageSettings();
+            Preview(report, settings, preview =>
+            {
+                if (pages < 2)
+                    return false;
+                bounds = report.PrintBounds;
+                // The preview's document printed once more, to images
+                pages = 0;
+                PreviewPrintController images = new PreviewPrintController();
+                preview.Document.PrintController = images;
+                preview.Document.Print();
+                first = (Bitmap)images.GetPreviewPageInfo()[0].Image;
+                return true;
+            });
+
+            Assert.Equal(2, pages);
+            Assert.False(bounds.IsEmpty);
+            Assert.True(bounds.Left < settings.Margins.Left);
+            // The footer with its page number is the lowest text, inside the printable area
+            int lowest = first.Height - 1;
+            while (!Enumerable.Range(0, first.Width).Any(x => first.GetPixel(x, lowest).A > 0 && first.GetPixel(x, lowest).R < 128))
+                lowest--;
+            Assert.InRange(lowest, bounds.Bottom - 40, bounds.Bottom - 1);
+        }
+
+        [Fact]
+        public void APageRangeIsPrintedFromItsFirstPage()
+        {
+            PrintHelpers report = new PrintHelpers("Flow report");
+            int reportPage = 0;
+            System.Collections.Generic.List<string> printed = new System.Collections.Generic.List<string>();
+            report.PageSetupEvent += (object sender, ref PrintHelpers.PageSetupEventArgs e) => { e.NumPages = 4; reportPage = 0; };
+            report.PrintReportEvent += (sender, e) =>
+            {
+                reportPage++;
+                if (!e.MeasureOnly)
+                    printed.Add(report.CurrentPage + ":" + reportPage);
+            };
+            PageSettings settings = new PageSettings();
+            settings.PrinterSettings.PrintRange = PrintRange.SomePages;
+            settings.PrinterSettings.FromPage = 2;
+            settings.PrinterSettings.ToPage = 3;
+            Preview(report, settings, preview => printed.Count >= 2);
+
+            Assert.Equal(new[] { "2:2", "3:3" }, printed.Take(2).ToArray());
+        }
+
+        /// <summary>
+        /// Shows the report's print preview on a UI thread of its own, and closes it once done is true
+        /// </summary>
+        static void Preview(PrintHelpers report, PageSettings settings, Func<PrintPreviewDialog, bool> done)
+        {
             Exception failed = null;
             Thread ui = new Thread(() =>
             {
                 System.Windows.Forms.Timer closer = new System.Windows.Forms.Timer { Interval = 100 };
                 closer.Tick += (s, e) =>
                 {
-                    Form preview = Application.OpenForms.OfType<PrintPreviewDialog>().FirstOrDefault();
-                    if (preview != null && pages >= 2)
+                    PrintPreviewDialog preview = Application.OpenForms.OfType<PrintPreviewDialog>().FirstOrDefault();
+                    if (preview != null && done(preview))
                     {
                         closer.Stop();
-                        bounds = report.PrintBounds;
                         preview.Close();
                     }
                 };
@@ -208,10 +314,6 @@ namespace Valmebex.Tests.CommonLib
             ui.Start();
             Assert.True(ui.Join(30000));
             Assert.Null(failed);
-
-            Assert.Equal(2, pages);
-            Assert.False(bounds.IsEmpty);
-            Assert.True(bounds.Left < settings.Margins.Left);
         }
     }
 }

@@ -136,9 +136,9 @@ namespace DalleRex
 
                     if (Selected)
                     {                        
-                        bmp_g.FillRectangle(new System.Drawing.Drawing2D.LinearGradientBrush(this.ClientRectangle,
-                                Color.White, Color.LightGray, System.Drawing.Drawing2D.LinearGradientMode.Vertical),
-                                this.ClientRectangle);
+                        using (Brush brGradient = new System.Drawing.Drawing2D.LinearGradientBrush(this.ClientRectangle,
+                                Color.White, Color.LightGray, System.Drawing.Drawing2D.LinearGradientMode.Vertical))
+                            bmp_g.FillRectangle(brGradient, this.ClientRectangle);
                     }
                     else
                     {
@@ -173,6 +173,11 @@ namespace DalleRex
                         format);
 
                     e.Graphics.DrawImage(bmp, this.ClientRectangle);
+
+                    format.Dispose();
+                    brText.Dispose();
+                    bmp_g.Dispose();
+                    bmp.Dispose();
                 }
             }
             #endregion
@@ -382,6 +387,9 @@ namespace DalleRex
                     this.ClientRectangle.Height + 10);
 
                 e.Graphics.DrawImage(bmp, 0, 0);
+
+                bmp_g.Dispose();
+                bmp.Dispose();
             }
             #endregion
 

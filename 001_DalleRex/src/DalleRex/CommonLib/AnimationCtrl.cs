@@ -55,7 +55,7 @@ namespace DalleRex.CommonLib
             HandleRef self = new HandleRef(this, Handle);
             if (AVIAnimationStyle == AnimationStyle.CopyFile)
             {
-                int shell = Win32API.LoadLibraryEx("shell32.dll", 0, LOAD_LIBRARY_AS_DATAFILE);
+                IntPtr shell = Win32API.LoadLibraryEx("shell32.dll", 0, LOAD_LIBRARY_AS_DATAFILE);
                 Win32API.SendMessage(self, Win32API.ACM_OPEN, shell, new IntPtr(COPY_FILE_RESOURCE));
             }
             else

@@ -99,7 +99,16 @@ namespace DalleRex.CommonLib
 			{
 				// open the writer
 				LogFileLock.AcquireWriterLock(10 * 1000);
-				m_File = new StreamWriter(m_strFile, true);
+				try
+				{
+					m_File = new StreamWriter(m_strFile, true);
+				}
+				catch
+				{
+					// a file that can't be opened must not keep the lock from the next writer or reader
+					LogFileLock.ReleaseWriterLock();
+					throw;
+				}
 			
 				// manage log files
 				PurgeFiles();
@@ -187,6 +196,9 @@ namespace DalleRex.CommonLib
 					if (objReader != null)
 					{
 						objReader.Close();
+					}
+					if (LogFileLock.IsReaderLockHeld)
+					{
 						LogFileLock.ReleaseReaderLock();
 					}
 				}		
@@ -277,10 +289,13 @@ namespace DalleRex.CommonLib
 			lock (m_MsgThread)
 			{
 				// the thread seems to stay alive, so once we're don't finished processing,
-				// close the file for the time being
-				m_File.Close();
-				LogFileLock.ReleaseWriterLock();
-				m_File = null;
+				// close the file for the time being; it is not open if it could not be opened
+				if (m_File != null)
+				{
+					m_File.Close();
+					LogFileLock.ReleaseWriterLock();
+					m_File = null;
+				}
 
 				m_MsgThread = null;
 			}
@@ -322,7 +337,8 @@ namespace DalleRex.CommonLib
 			}
 			catch (Exception ex)
 			{
-				ApplicationLog.Instance.Error(ex);
+				// a message about the log's own failure would fail in turn, so it goes to the debug error file
+				Valmebex.Utilities.ErrorLogger.LogError(ex.Message);
 			}
 		}
 

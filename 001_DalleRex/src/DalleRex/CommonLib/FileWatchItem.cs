@@ -39,12 +39,16 @@ namespace DalleRex.CommonLib
 		public void ExistingFiles()
 		{
 			DirectoryInfo objDir = new DirectoryInfo(Path);
-			FileInfo[] arFiles = objDir.GetFiles(Filter);
-			foreach (FileInfo objFile in arFiles)
+			// Several filters stand in Filters, with Filter left at the catch-all pattern
+			foreach (string strFilter in (mstrFilters != "" ? mstrFilters : Filter).Split(new char[] { ';' }, 100))
 			{
-				if (NewFileArrived != null)
+				FileInfo[] arFiles = objDir.GetFiles(strFilter);
+				foreach (FileInfo objFile in arFiles)
 				{
-					NewFileArrived(this, objFile.FullName);
+					if (NewFileArrived != null)
+					{
+						NewFileArrived(this, objFile.FullName);
+					}
 				}
 			}
 		}

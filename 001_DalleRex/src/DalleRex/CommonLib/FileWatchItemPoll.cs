@@ -174,11 +174,13 @@ namespace DalleRex.CommonLib
 					}
         }
       }
+			// HuntFiles runs on a timer thread, where an exception would end the process, so the
+			// error goes to the application log and the next tick scans again.
 			catch(FileWatchItemPollException ex) {
-        throw ex;
+        ApplicationLog.Instance.Error(ex);
       }
 			catch(Exception ex) {
-				throw new FileWatchItemPollException("HuntFiles error", ex);
+				ApplicationLog.Instance.Error(new FileWatchItemPollException("HuntFiles error", ex));
 			}
     }
     

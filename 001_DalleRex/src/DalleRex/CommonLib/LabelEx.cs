@@ -17,9 +17,9 @@ namespace DalleRex.CommonLib
         {
             try
             {
-                // The gradients are laid over the clip rectangle, so a partial repaint shades only
-                // the invalidated strip, measured from that strip's own top.
-                Rectangle rect = a_PEvent.ClipRectangle;
+                // The gradients are laid over the whole label, so a partial repaint of a strip
+                // draws that strip's part of the same background.
+                Rectangle rect = this.ClientRectangle;
 
                 System.Drawing.Drawing2D.LinearGradientBrush brGradient = new System.Drawing.Drawing2D.LinearGradientBrush(new Point(rect.X,rect.Y), new Point(rect.X,rect.Y + rect.Height / 2), System.Drawing.Color.FromKnownColor(System.Drawing.KnownColor.ActiveCaption), System.Drawing.Color.FromKnownColor(System.Drawing.KnownColor.InactiveCaption));
                 a_PEvent.Graphics.FillRectangle(brGradient, rect.X, rect.Y,rect.X + rect.Width, rect.Y  + rect.Height / 2);

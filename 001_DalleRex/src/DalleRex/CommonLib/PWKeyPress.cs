@@ -135,7 +135,9 @@ namespace DalleRex.CommonLib
                 {
                         //copy
                     case Keys.C:
-                        Clipboard.SetText(((TextBox)sender).SelectedText);
+                        // the clipboard takes no empty text, so with nothing selected nothing is copied
+                        if (((TextBox)sender).SelectedText.Length > 0)
+                            Clipboard.SetText(((TextBox)sender).SelectedText);
                         
                         e.Handled = true;
 

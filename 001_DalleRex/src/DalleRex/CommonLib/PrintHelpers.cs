@@ -93,7 +93,7 @@ namespace DalleRex.CommonLib
 				if (e.PageSettings.PrinterSettings.PrintRange == PrintRange.SomePages)
 				{
 					m_intSomePagesTo = e.PageSettings.PrinterSettings.ToPage;
-					for (int i = 1; i < m_intSomePagesTo; i++)
+					for (int i = 1; i < e.PageSettings.PrinterSettings.FromPage; i++)
 						PrintReportEvent(this, new PrintReportEventArgs(e.Graphics, rcBounds, true));
 
 					m_iPageNumber = e.PageSettings.PrinterSettings.FromPage;
@@ -304,7 +304,7 @@ namespace DalleRex.CommonLib
 
 		private int DrawFooter(Graphics objGraphics, System.Drawing.Rectangle rcBounds, string strLeft, string strMid, string strRight)
 		{
-			System.Drawing.Rectangle rcFooter = new Rectangle(rcBounds.Left, rcBounds.Bottom + (int)(HeaderFont.Height * HEADER_MULIPLIER), rcBounds.Width, (int)(HeaderFont.Height * HEADER_MULIPLIER));
+			System.Drawing.Rectangle rcFooter = new Rectangle(rcBounds.Left, rcBounds.Bottom - (int)(HeaderFont.Height * HEADER_MULIPLIER), rcBounds.Width, (int)(HeaderFont.Height * HEADER_MULIPLIER));
 			StringFormat objFormat = new StringFormat();
 			objFormat.LineAlignment = StringAlignment.Center;
 			if (strLeft.Length > 0)

@@ -198,6 +198,8 @@ namespace DalleRex.CommonLib
             objControl.Left = 0;
             objControl.Anchor = AnchorStyles.Top | AnchorStyles.Left;
             objControl.Visible = false;
+            if (DockFillPages)
+                objControl.Dock = DockStyle.Fill;
             this.pnlTabs.Controls.Add(objControl);
             TreeNode objTreeNode = trnParent.Nodes.Add(objControl.Text);
             objTreeNode.ImageIndex = 3;
@@ -259,14 +261,15 @@ namespace DalleRex.CommonLib
                     if (nodeToRemove == child)
                     {
                         child.Remove();
+                        return true;
                     }
                 }
             }
-            //Test children.
-            if (parent.Nodes.Count > 0)
-                return RemovePageOrNode(parent.Nodes[0], controlToRemove, nodeToRemove);
-            else
-                return false;
+            //Test the children of every child.
+            foreach (TreeNode child in parent.Nodes)
+                if (RemovePageOrNode(child, controlToRemove, nodeToRemove))
+                    return true;
+            return false;
         }
         //Get the page node object for the control
         public Control GetPageNode(string name)
@@ -402,9 +405,9 @@ namespace DalleRex.CommonLib
 
         private void SetAutoSize(bool a_blnFill)
         {
+            m_blnAutoSizeControls = a_blnFill;
             foreach (Control objControl in this.pnlTabs.Controls)
             {
-                m_blnAutoSizeControls = a_blnFill;
                 if (a_blnFill)
                 {
                     objControl.Dock = DockStyle.Fill;

@@ -382,9 +382,8 @@ namespace DalleRex.CommonLib
 			{
 				// Draws straight onto the control, then Invalidate and Refresh force a full paint,
 				// which runs the Paint handler and draws everything again.
-				Graphics g = this.CreateGraphics();
-
-				RefreshDisplay(g);
+				using (Graphics g = this.CreateGraphics())
+					RefreshDisplay(g);
 				this.Invalidate();
 				this.Refresh();
 			}
@@ -662,9 +661,9 @@ namespace DalleRex.CommonLib
 
 		private float GetPercent(float val)
 		{
-			// Returns val divided by EndPoint minus StartPoint in float arithmetic, so a value of
-			// 30 over 0..120 gives 0.25.
-			float normal = (float)(((float)(val)  / ((float)m_endPoint - (float)m_startPoint)));
+			// Returns val less StartPoint divided by EndPoint minus StartPoint in float arithmetic, so
+			// a value of 30 over 0..120 gives 0.25, and 100 over 50..150 gives 0.5.
+			float normal = (float)((((float)(val) - (float)m_startPoint) / ((float)m_endPoint - (float)m_startPoint)));
 			return normal;
 		}
 

@@ -77,6 +77,8 @@ namespace Valmebex.GDI
 
 			gControl.ReleaseHdc(hdcControl);
 			gCapture.ReleaseHdc(hdcCapture);
+			gControl.Dispose();
+			gCapture.Dispose();
 
 			return imgCapture;
 		}

@@ -199,7 +199,8 @@ namespace Valmebex.GDI
 			{
 				Rectangle rcTemp = new Rectangle(ResizeableSelectionRect.GRAB_HANDLE_SIZE, ResizeableSelectionRect.GRAB_HANDLE_SIZE, rc.Width, rc.Height);				
 				Console.WriteLine(m_rcPreResizeBounds + " - " + rc + " - " + rcTemp);
-				Draw(this, new DrawEventArgs(this.CreateGraphics(), rcTemp));
+				using (Graphics g = this.CreateGraphics())
+					Draw(this, new DrawEventArgs(g, rcTemp));
 			}
 		}
 

@@ -151,7 +151,8 @@ namespace Valmebex.GDI
 
 					this.m_arGrabHandlesRect[8] = rc;
 					
-					this.Draw(this.m_objParent.CreateGraphics(), this.Focused);
+					using (Graphics g = this.m_objParent.CreateGraphics())
+						this.Draw(g, this.Focused);
 				}
 			}
 		}
@@ -521,9 +522,10 @@ namespace Valmebex.GDI
 						Bounds = this.m_objParent.RectangleToClient(this.m_rcPreResizeBounds);
 					}
 				}
-				else
+				else if (!this.m_rcReversableFrameBounds.IsEmpty)
 				{
-					// Move the selection rectangle to the new position.
+					// Move the selection rectangle to the new position; a handle released without
+					// a drag leaves it where it is.
 					Bounds = this.m_objParent.RectangleToClient(this.m_rcReversableFrameBounds);
 				}				
 				

@@ -128,7 +128,8 @@ namespace Valmebex.GDI
 
 			IntPtr	hDC = objGraphics.GetHdc();
 
-			hPen = CreatePen ( ePenStyle, 1, BLACK_PEN);
+			// XOR with black changes no pixel, so the XOR rectangle is drawn with a white pen, which inverts
+			hPen = CreatePen ( ePenStyle, 1, XORMode ? RGB(255, 255, 255) : BLACK_PEN);
 
 			iOldMode = -1;
 			if ( XORMode )

@@ -65,6 +65,8 @@ namespace Valmebex.GDI
 			m_bMouseDown = true;
 			m_iMouseDownX = iX + CursorOffsetX;
 			m_iMouseDownY = iY + CursorOffsetY;
+			m_iLastMouseX = m_iMouseDownX;
+			m_iLastMouseY = m_iMouseDownY;
 			m_bMouseMoving = false;
             
 			m_objParentControl.KeyPress += new KeyPressEventHandler(KeyPress);

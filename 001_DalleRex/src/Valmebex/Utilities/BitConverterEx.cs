@@ -289,15 +289,16 @@ namespace Valmebex.Utilities
 
         public static void SetBitFlag(ref Int32 iValue, int iStartBit, int iBitCount, int iBitFlagValue)
         {
-            UInt32 iValue32 = Convert.ToUInt32(iValue);
+            // The bits are taken as they are: a negative value or bit 31 is no overflow
+            UInt32 iValue32 = unchecked((UInt32)iValue);
 
             SetBitFlag(
                 ref iValue32,
                 Convert.ToUInt32(iStartBit),
                 Convert.ToUInt32(iBitCount),
-                Convert.ToUInt32(iBitFlagValue));
+                unchecked((UInt32)iBitFlagValue));
 
-            iValue = Convert.ToInt32(iValue32);
+            iValue = unchecked((Int32)iValue32);
         }
 
 

@@ -547,10 +547,10 @@ namespace Valmebex.Utilities
         /// <returns>returns date time from the given section with given attribute</returns>
         public DateTime GetDateTime(string strSection, string strAttributeDescription, DateTime dtDefault)
         {
-            string strDateTime = GetString(strSection, strAttributeDescription, dtDefault.ToString("yyyy/MM/dd HH:mm:ss")).Trim();
-            string[] oStrDateTime = strDateTime.Split(' ');//split into date and time
+            string strDateTime = GetString(strSection, strAttributeDescription, dtDefault.ToString("yyyy/MM/dd HH:mm:ss", lc.DateTimeFormat)).Trim();
+            string[] oStrDateTime = strDateTime.Split(' ');//split into date and time; SetDate writes no time
             string[] oStrDate = oStrDateTime[0].Split('/');
-            string[] oStrTime = oStrDateTime[1].Split(':', '.');
+            string[] oStrTime = (oStrDateTime.Length > 1) ? oStrDateTime[1].Split(':', '.') : new string[0];
 
             DateTime dt =
                 new DateTime(
@@ -711,7 +711,7 @@ namespace Valmebex.Utilities
         /// <param name="dtValue">represents the date time to be set as attribute value</param>
         public void SetDate(string strSection, string strAttributeDescription, DateTime dtValue)
         {
-            SetString(strSection, strAttributeDescription, dtValue.ToString(DATE_FORMAT));
+            SetString(strSection, strAttributeDescription, dtValue.ToString(DATE_FORMAT, lc.DateTimeFormat));
         }
 
         /// <summary>
@@ -722,7 +722,7 @@ namespace Valmebex.Utilities
         /// <param name="dtValue">represents the date time to be set as attribute value</param>
         public void SetDateTime(string strSection, string strAttributeDescription, DateTime dtValue)
         {
-            SetString(strSection, strAttributeDescription, dtValue.ToString("yyyy/MM/dd HH:mm:ss"));
+            SetString(strSection, strAttributeDescription, dtValue.ToString("yyyy/MM/dd HH:mm:ss", lc.DateTimeFormat));
         }
 
         /// <summary>

@@ -22,7 +22,7 @@ namespace Valmebex.Utilities
 		public static DateTime RoundDateTimeDown(DateTime dtValue, TimeSpan tsInterval)
 		{
 			// remove anything smaller than seconds
-			DateTime dtRoundedValue = dtValue.AddMilliseconds(-dtValue.Millisecond);
+			DateTime dtRoundedValue = dtValue.AddTicks(-(dtValue.Ticks % TimeSpan.TicksPerSecond));
 
 			// If we are rounding to a year or more, set the whole years portion.
 			if (tsInterval.Days >= 365)

@@ -55,12 +55,7 @@ namespace Valmebex.Utilities
 
                     strMessage = DateTime.Now.ToString() + " - " + strMessage + "\n";
 
-                    byte[] arData = new byte[strMessage.Length];
-
-                    for (int i = 0;i<arData.Length; i++) 
-                    {
-                        arData[i] = ((byte)strMessage[i]);
-                    }
+                    byte[] arData = System.Text.Encoding.UTF8.GetBytes(strMessage);
 
                     objFileStream.Write(arData,0,arData.Length);
                     objFileStream.Close();

@@ -151,7 +151,7 @@ namespace Valmebex.Utilities
 		public void Increment()
 		{
 			m_objProgressBar.Increment(1);
-			if (m_objProgressBar.Value > m_objProgressBar.Maximum)
+			if (m_objProgressBar.Value >= m_objProgressBar.Maximum)
 			{
 				CloseEx();
 			}
@@ -300,7 +300,6 @@ namespace Valmebex.Utilities
 			if (m_blnAllowClose)
 			{
 				e.Cancel = false;
-				m_blnAllowClose = false;
 			}
 			else
 			{
@@ -373,7 +372,10 @@ namespace Valmebex.Utilities
 			}
 
             if (increment)
-                m_objProgressBar.Increment(m_intNoOfItems++);
+            {
+                m_intNoOfItems++;
+                m_objProgressBar.Increment(1);
+            }
 		}
 
 		/// <summary>
@@ -450,15 +452,16 @@ namespace Valmebex.Utilities
         public void ShowDialogEx(Form parent)
         {
             FormBorderStyle = FormBorderStyle.FixedDialog;
-            Show(m_Parent);
+            Show(parent);
             m_Parent = null;
         }
 
         private void ProgressForm_FormClosing(object sender, FormClosingEventArgs e)
         {
+            // FormClosing follows Closing: an allowed close goes ahead and clears the flag here
             if (m_blnAllowClose)
             {
-                e.Cancel = true;
+                m_blnAllowClose = false;
             }
             else if (evtCancel != null)
             {

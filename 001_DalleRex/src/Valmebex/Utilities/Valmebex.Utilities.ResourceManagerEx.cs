@@ -66,7 +66,7 @@ namespace Valmebex.Utilities {
 					// The extension is removed and the last dot-separated segment is kept. For
 					// example, "App.Images.Save.png" gives s="App.Images.Save" and z=".Save", so
 					// an id of "Save" matches.
-					s = x.Replace(ext,"");
+					s = x.Substring(0, x.Length - ext.Length);
 					z = "";
 					for(y=s.Length-1;y>0;y--)
 					{

@@ -143,7 +143,7 @@ namespace Valmebex.Win32
 			HandleRef	hWnd,
 			int			wMsg,
 			int			wParam,
-			long		lParam);
+			int			lParam);
 
 		/// <summary>
 		/// SendMessage
@@ -164,6 +164,16 @@ namespace Valmebex.Win32
 			int			wMsg,
 			int			wParam,
 			string		lParam);
+
+		/// <summary>
+		/// SendMessage with a handle, such as a module's, in wParam
+		/// </summary>
+		[DllImport(USER_DLL, CharSet = CharSet.Auto)]
+		public static extern int SendMessage(
+			HandleRef	hWnd,
+			int			wMsg,
+			IntPtr		wParam,
+			IntPtr		lParam);
 		#endregion
 
 		#region InitCommonControls
@@ -176,7 +186,7 @@ namespace Valmebex.Win32
 		/// <summary>
 		/// InitCommonControls
 		/// </summary>
-		[DllImport("comctl32.dll")]
+		[DllImport("comctl32.dll", EntryPoint="InitCommonControlsEx")]
 		public static extern bool InitCommonControls(INITCOMMONCONTROLSEX iccex);
 		#endregion
 		#region LoadLibraryEx
@@ -184,7 +194,7 @@ namespace Valmebex.Win32
 		/// LoadLibraryEx
 		/// </summary>
 		[DllImport("kernel32", CharSet=CharSet.Auto)]
-		public static extern int LoadLibraryEx(string lpLibFileName, int hFile, int dwFlags);
+		public static extern IntPtr LoadLibraryEx(string lpLibFileName, int hFile, int dwFlags);
 		#endregion
 
 		#region FreeLibrary
@@ -192,7 +202,7 @@ namespace Valmebex.Win32
 		/// FreeLibrary
 		/// </summary>
 		[DllImport("kernel32", CharSet=CharSet.Auto)]
-		public static extern int FreeLibrary(int hLibModule);
+		public static extern int FreeLibrary(IntPtr hLibModule);
 		#endregion
 
 		#region WriteFile
@@ -576,7 +586,7 @@ namespace Valmebex.Win32
 			/// <summary>
 			/// 区切り文字を含めたファイル名
 			/// </summary>
-			[MarshalAs(UnmanagedType.ByValTStr, SizeConst=256)]
+			[MarshalAs(UnmanagedType.ByValTStr, SizeConst=260)]
 			public string fileName;
 
 			/// <summary>
