@@ -172,16 +172,20 @@ namespace DalleRex.CommonData
 
         public void DeleteLog()
         {
-            if (!SectionExists(m_strSECTION))
-                m_objConfigXmlElement.AppendChild(CreateElement(m_strSECTION));
+            // The same lock as SaveLog, so that no log is added while they are removed
+            lock (m_objConfigXmlElement)
+            {
+                if (!SectionExists(m_strSECTION))
+                    m_objConfigXmlElement.AppendChild(CreateElement(m_strSECTION));
 
-            XmlElement activityXmlElement = GetXMLElement(m_strSECTION);
+                XmlElement activityXmlElement = GetXMLElement(m_strSECTION);
 
-            activityXmlElement.RemoveAll();
-            SetXMLElement(activityXmlElement);
+                activityXmlElement.RemoveAll();
+                SetXMLElement(activityXmlElement);
 
-            // Remove all the ModemActivityLog objects.
-            m_colActivityLogs.Clear();
+                // Remove all the ModemActivityLog objects.
+                m_colActivityLogs.Clear();
+            }
         }
         #endregion
     }

@@ -360,7 +360,7 @@ namespace DalleRex.CommonData
                 Description = LoggerConfig.GetXMLAttributeString(objChannelXmlElement, "Description", LoggerConfig.commonDataResourceManager.GetString("srNoDescriptionFoundForChannel"));
 
                 SensorName = LoggerConfig.GetXMLAttributeString(objChannelXmlElement, "SensorName", LoggerConfig.commonDataResourceManager.GetString("srNoSensorNameFoundForSite"));
-                LoggingFunction = (LoggingFunctionEnum)Enum.Parse(typeof(LoggingFunctionEnum), DalleRex.CommonData.LoggerConfig.GetXMLAttributeString(objChannelXmlElement, "MeasurementType", LoggerConfig.commonDataResourceManager.GetString("srNoMeasurementTypeFoundForSite")));
+                LoggingFunction = (LoggingFunctionEnum)Enum.Parse(typeof(LoggingFunctionEnum), DalleRex.CommonData.LoggerConfig.GetXMLAttributeString(objChannelXmlElement, "MeasurementType", LoggingFunctionEnum.Unknown.ToString()));
 
                 // Now get the custom information if a sensor element exists
                 if (LoggerConfig.GetCustomSectionName().Length > 0)

@@ -188,7 +188,9 @@ namespace DalleRex.CommonData
 			return (objLoggedDataBlock.DataStart >= DataStart && 
 				objLoggedDataBlock.DataStart <= DataFinish)  ||
 				(objLoggedDataBlock.DataFinish >= DataStart && 
-				objLoggedDataBlock.DataFinish <= DataFinish);
+				objLoggedDataBlock.DataFinish <= DataFinish) ||
+				(objLoggedDataBlock.DataStart <= DataStart && 
+				objLoggedDataBlock.DataFinish >= DataFinish);
 		}
 	}
 

@@ -439,6 +439,10 @@ namespace DalleRex.CommonData
 
 		public static DataUnitsType[] GetConvertableUnits ( LoggingFunctionEnum eLoggingFunction, DataUnitsEnum eDataUnitsType )
 		{
+			// With no logging function given, the units are those of the first group that holds the unit
+			foreach (UnitGroup laGroup in UnitGroups)
+				if (eLoggingFunction == LoggingFunctionEnum.Unknown && laGroup.IsConvertable(eDataUnitsType))
+					eLoggingFunction = laGroup.DataType;
 			return UnitsFromDataType ( eLoggingFunction );
 		}
 

@@ -534,7 +534,10 @@ namespace DalleRex.CommonData
 				DateTime dtMinimumDate = DateTime.MaxValue;
 				DateTime dtMaximumDate = DateTime.MinValue;
 
-                EventDataBlock edb = GetEventDataBlock(eEventDataBlockType, strChannel);
+                EventDataBlock objStoredBlock = GetEventDataBlock(eEventDataBlockType, strChannel);
+                // The read-back entry added below goes into a copy of the entries, never into the stored block
+                EventDataBlock edb = new EventDataBlock(new ArrayList(objStoredBlock.EventDataEntries), objStoredBlock.Type);
+                edb.AddParameters(objStoredBlock.ExtraParameters);
 				
 				//Set the state used to represent high levels - this is based on the 
 				//config int that specifies the level. Some raingauges have a 0 or an 1 in
@@ -607,7 +610,7 @@ namespace DalleRex.CommonData
 				}
 				if (edb.ExtraParameters.ContainsKey("LastRead"))
 				{
-					dtMaximumDate = DateTime.ParseExact(edb.ExtraParameters["LastRead"], "dd/MM/yyyy HH:mm:ss", null);
+					dtMaximumDate = DateTime.ParseExact(edb.ExtraParameters["LastRead"], "dd/MM/yyyy HH:mm:ss", lcConversion.DateTimeFormat);
 				}
 				
 				objTempLog = new LoggingFunction();

@@ -477,6 +477,8 @@ namespace DalleRex.CommonData
             {
                 int count = 0;
                 m_dRangeTotal = 0;
+                m_dRangeMin = NO_VALUE;
+                m_dRangeMax = NO_VALUE;
                 if (GetFirstReading(out reading, out timestamp, true))
                 {
                     do
@@ -518,7 +520,7 @@ namespace DalleRex.CommonData
             }
             else
             {
-                return (long)tsNewDataPhasing.TotalSeconds % (long)DataInterval.TotalSeconds == 0;
+                return tsNewDataPhasing.Ticks % DataInterval.Ticks == 0;
             }
         }
 
@@ -531,6 +533,7 @@ namespace DalleRex.CommonData
         public void ClearDataBlocks()
         {
             m_arLoggedDataBlock.Clear();
+            m_bRecalculateStatistics = true;
         }
 
         /// <summary>
@@ -875,9 +878,9 @@ namespace DalleRex.CommonData
             CustomValues["LoggingStartTime"] = a_dtLoggingStart;
 
             m_DerivedEventDataBlock = objSourceEventData.GetEventDataBlock(a_enEventDataBlockType, a_strChannel);
-            if ((m_DerivedEventDataBlock != null) && CustomValues.ContainsKey("LoggingEndTime"))
+            if ((m_DerivedEventDataBlock != null) && m_DerivedEventDataBlock.ExtraParameters.ContainsKey("LastRead"))
             {
-                CustomValues["LoggingEndTime"] = DateTime.ParseExact(m_DerivedEventDataBlock.ExtraParameters["LastRead"], "dd/MM/yyyy HH:mm:ss", null);
+                CustomValues["LoggingEndTime"] = DateTime.ParseExact(m_DerivedEventDataBlock.ExtraParameters["LastRead"], "dd/MM/yyyy HH:mm:ss", CultureInfo.InvariantCulture);
             }
             else
             {
@@ -916,10 +919,14 @@ namespace DalleRex.CommonData
             {
                 // Convert the readings to original Data Type
                 if (eDataType != (DataUnitsEnum)this.DataUnits)
+                {
+                    // converted in a copy: the caller's list may be another function's own readings
+                    lstDataReadings = new ArrayList(lstDataReadings);
                     for (int i = 0; i < lstDataReadings.Count; i++)
                     {
                         lstDataReadings[i] = DataUnitsType.ConvertUnits((double)lstDataReadings[i], eDataType, (DataUnitsEnum)this.DataUnits);
                     }
+                }
                 // Insert the new logging function at the exact place:
 
                 if (m_dtLoggedDataRetrievalReadingPosition.Year <= 1)
@@ -964,6 +971,8 @@ namespace DalleRex.CommonData
                                 }
 
                                 ArrayList alDataReadings = new ArrayList();
+                                // the filled flags follow the readings they belong to
+                                ArrayList alFilled = new ArrayList();
                                 DateTime dtNewStart = objNewLoggedDataBlock.DataStart;
 
                                 // Check whether the part on the front of the original loggingfunction is for a different DateTime
@@ -973,11 +982,13 @@ namespace DalleRex.CommonData
                                     for (int k = 0; k < iNumReadingsBefore; k++)
                                     {
                                         alDataReadings.Add(this.m_arLoggedDataBlock[iFirstBlock].DataReadings[k]);
+                                        alFilled.Add(this.m_arLoggedDataBlock[iFirstBlock].m_bFilled.Length > 0 && this.m_arLoggedDataBlock[iFirstBlock].m_bFilled[k]);
                                     }
                                     dtNewStart = this.m_arLoggedDataBlock[iFirstBlock].DataStart;
                                 }
 
                                 alDataReadings.AddRange(objNewLoggedDataBlock.DataReadings);
+                                alFilled.AddRange(objNewLoggedDataBlock.m_bFilled.Length > 0 ? objNewLoggedDataBlock.m_bFilled : new bool[objNewLoggedDataBlock.DataReadings.Count]);
 
                                 // Check whether the part on the end of the original loggingfunction is for a different DateTime
                                 if (objNewLoggedDataBlock.DataFinish < this.m_arLoggedDataBlock[iLastBlock].DataFinish)
@@ -986,6 +997,7 @@ namespace DalleRex.CommonData
                                     for (int k = iPosRelOriginal; k < this.m_arLoggedDataBlock[iLastBlock].DataReadings.Count; k++)
                                     {
                                         alDataReadings.Add(this.m_arLoggedDataBlock[iLastBlock].DataReadings[k]);
+                                        alFilled.Add(this.m_arLoggedDataBlock[iLastBlock].m_bFilled.Length > 0 && this.m_arLoggedDataBlock[iLastBlock].m_bFilled[k]);
                                     }
                                 }
 
@@ -999,6 +1011,8 @@ namespace DalleRex.CommonData
                                 // Update the data for the New Block
                                 objNewLoggedDataBlock.DataStart = dtNewStart;
                                 objNewLoggedDataBlock.DataReadings = alDataReadings;
+                                if (objNewLoggedDataBlock.m_bFilled.Length > 0 || alFilled.Contains(true))
+                                    objNewLoggedDataBlock.m_bFilled = (bool[])alFilled.ToArray(typeof(bool));
 
                                 //Insert the new block
                                 m_arLoggedDataBlock.Insert(iFirstBlock, objNewLoggedDataBlock);
@@ -1194,6 +1208,12 @@ namespace DalleRex.CommonData
                 m_iLoggedDataRetrievalIndex = 0;
                 m_iDataReadingRetrievalIndex = 0;
             }
+            else
+            {
+                // no block is open yet, so the first reading is looked up from the start time
+                m_iLoggedDataRetrievalIndex = -1;
+                m_iDataReadingRetrievalIndex = -1;
+            }
 
             dReading = NO_VALUE;
             bool bValidReading = false;
@@ -1274,7 +1294,7 @@ namespace DalleRex.CommonData
                     bFilled = ((b.m_bFilled.Length > 0) && b.m_bFilled[m_iDataReadingRetrievalIndex]);
                     m_iDataReadingRetrievalIndex++;
                     
-                    dtReading = m_arLoggedDataBlock[m_iLoggedDataRetrievalIndex].DataStart.AddSeconds(m_iDataReadingRetrievalIndex);
+                    dtReading = m_arLoggedDataBlock[m_iLoggedDataRetrievalIndex].DataStart.AddSeconds((m_iDataReadingRetrievalIndex - 1) * DataInterval.TotalSeconds);
                 }
             }
             else
@@ -1625,15 +1645,16 @@ namespace DalleRex.CommonData
                 XmlElement objRootNode = xmlDoc.DocumentElement;
                 if (objRootNode == null)
                 {
-                    objRootNode = xmlDoc.AppendChild(xmlDoc.CreateElement(LoggingFunction.XML_HEADER)) as XmlElement;
+                    // every element is made in the namespace that the xmlns attribute names, so the document saves
+                    objRootNode = xmlDoc.AppendChild(xmlDoc.CreateElement(LoggingFunction.XML_HEADER, string.Format("{0}/{1:F2}", LoggingFunction.XML_NAMESPACE_PREFIX, LoggingFunction.XML_VERSION))) as XmlElement;
                 }
                 objRootNode.SetAttribute("xmlns", string.Format("{0}/{1:F2}", LoggingFunction.XML_NAMESPACE_PREFIX, LoggingFunction.XML_VERSION));
                 
-                XmlElement objSiteNode = xmlDoc.CreateElement("Site");
+                XmlElement objSiteNode = xmlDoc.CreateElement("Site", objRootNode.NamespaceURI);
                 objSiteNode.SetAttribute("ID", SiteName);
                 objRootNode.AppendChild(objSiteNode);
 
-                XmlElement objLoggingFunctionNode = xmlDoc.CreateElement("LoggingFunction");
+                XmlElement objLoggingFunctionNode = xmlDoc.CreateElement("LoggingFunction", objRootNode.NamespaceURI);
                 objLoggingFunctionNode.SetAttribute("Name", Name);
                 objLoggingFunctionNode.SetAttribute("Type", Type.ToString(true));
                 objLoggingFunctionNode.SetAttribute("ReadingsType", ReadingsType.ToString(true));
@@ -1647,14 +1668,14 @@ namespace DalleRex.CommonData
 
                 foreach (LoggedDataBlock objLoggedDataBlock in m_arLoggedDataBlock)
                 {
-                    XmlElement objLoggedDataNode = xmlDoc.CreateElement("LoggedData");
+                    XmlElement objLoggedDataNode = xmlDoc.CreateElement("LoggedData", objRootNode.NamespaceURI);
                     objLoggedDataNode.SetAttribute("DTG", objLoggedDataBlock.DataStart.ToShortDateString() + " " + objLoggedDataBlock.DataStart.ToString("T"));
                     objLoggingFunctionNode.AppendChild(objLoggedDataNode);
                    
                     int iElementCount = 0;
                     foreach (double dbl in objLoggedDataBlock.DataReadings)
                     {
-                        XmlElement objElement = xmlDoc.CreateElement("d");
+                        XmlElement objElement = xmlDoc.CreateElement("d", objRootNode.NamespaceURI);
                         if (objLoggedDataBlock.m_bFilled.Length > 0 && objLoggedDataBlock.m_bFilled.Length > iElementCount)
                             objElement.SetAttribute("filled", objLoggedDataBlock.m_bFilled[iElementCount] ? "True" : "False");
                         objElement.InnerText = dbl.ToString(); // adds data element for datareading
@@ -1663,14 +1684,14 @@ namespace DalleRex.CommonData
                     }
                 }
 
-                XmlElement objDataLabelsNode = xmlDoc.CreateElement("DataLabels");
+                XmlElement objDataLabelsNode = xmlDoc.CreateElement("DataLabels", objRootNode.NamespaceURI);
                 if (m_arDataLabels.Count > 0)
                 {
                     objSiteNode.AppendChild(objDataLabelsNode);
 
                     foreach (DataLabel dl in this.m_arDataLabels)
                     {
-                        XmlElement objDataLabel = xmlDoc.CreateElement("DataLabel");
+                        XmlElement objDataLabel = xmlDoc.CreateElement("DataLabel", objRootNode.NamespaceURI);
                         objDataLabel.SetAttribute("X", dl.LabelRectangle.X.ToString());
                         objDataLabel.SetAttribute("Y", dl.LabelRectangle.Y.ToString());
                         objDataLabel.SetAttribute("Width", dl.LabelRectangle.Width.ToString());

@@ -166,7 +166,12 @@ namespace DalleRex.CommonData
 			        }
 			    }
 
-			    // Now Save Our Event Config Info entries
+			    // Now Save Our Event Config Info entries, in place of those saved before
+			    XmlNodeList arEventsNode = objLoggingFunctionXmlElement.GetElementsByTagName(XML_EVENTS_SECTION);
+			    if (arEventsNode.Count > 0)
+			    {
+			        objLoggingFunctionXmlElement.RemoveChild(arEventsNode[0]);
+			    }
 			    if (this.Events.Count > 0)
 			    {
 			        XmlElement objEventsElement = XMLDocument.CreateElement(XML_EVENTS_SECTION);

@@ -212,6 +212,16 @@ namespace DalleRex.CommonData
             {
                 eValue = ReadingsTypeEnum.CumulativeTotal;
             }
+            else if (strUpper.StartsWith("COMP") ||
+                strUpper.StartsWith(resourceManager.GetString("srComparison").ToUpper()))
+            {
+                eValue = ReadingsTypeEnum.Comparison;
+            }
+            else if (strUpper == "UNKNOWN" ||
+                strUpper == resourceManager.GetString("srUnknown").ToUpper())
+            {
+                eValue = ReadingsTypeEnum.Unknown;
+            }
             else
             {
                 throw (new LoggedDataException(string.Format("{0} ({1})", resourceManager.GetString("srUnknownDataReadingsType"), value)));

@@ -43,9 +43,9 @@ namespace DalleRex.CommonData
         public abstract DateTime SelectedDataStart { get; set; }
         public abstract DateTime SelectedDataEnd { get; set; }
         public BasePWObject Parent                      { get { return m_Parent;  } set { 
-            m_Parent.m_Children.Remove(this);
+            if (m_Parent != null) m_Parent.Children.Remove(this);
             m_Parent = value;
-            m_Parent.m_Children.Add(this);
+            if (m_Parent != null) m_Parent.Children.Add(this);
                  } }
 		public ObjectType DataObjectType				{ get { return m_DataType;  } }
 		public ObjectType SubDataObjectType    			{ get { return m_SubDataType;} set { m_SubDataType = value; } }
@@ -164,7 +164,7 @@ namespace DalleRex.CommonData
 
         public bool ChildExists(BasePWObject child)
         {
-            foreach (BasePWObject item in this.m_Children)
+            foreach (BasePWObject item in this.Children)
             {
                 if (item == child)
                     return true;

@@ -19,7 +19,8 @@ namespace DalleRex.CommonData
 
 			if(objPWObjectB == null || objPWObjectA == null)
 			{
-				return						-1;
+				// nodes without an object, such as folders, come first
+				return						(objPWObjectA == null ? -1 : 0) + (objPWObjectB == null ? 1 : 0);
 			}
 
 			if(objPWObjectA.DataObjectType		<			objPWObjectB.DataObjectType)

@@ -7,7 +7,8 @@ namespace DalleRex.CommonData
 {
 	public class PropertyChangeTracker
 	{
-		protected string[] m_arPropertiesToIgnore = new string[0];
+		// IsDirty is read from the tracked properties themselves, so it is never one of them
+		protected string[] m_arPropertiesToIgnore = new string[] { "IsDirty" };
 
 		public bool IsDirty
 		{
@@ -38,9 +39,11 @@ namespace DalleRex.CommonData
 				if (!IgnoreProperty(objPropInfo.Name))
 				{
 					object objCurrentVal = m_objProperyChanges[objPropInfo.Name];
+					object objNewVal = objPropInfo.GetValue(this,null);
 
-					if (objCurrentVal == null ||
-						objPropInfo.GetValue(this,null).ToString() != objCurrentVal.ToString()
+					if (!m_objProperyChanges.ContainsKey(objPropInfo.Name) ||
+						(objNewVal == null) != (objCurrentVal == null) ||
+						(objNewVal != null && objNewVal.ToString() != objCurrentVal.ToString())
 						)
 						arChanges.Add(objPropInfo.Name);
 				}
@@ -70,7 +73,7 @@ namespace DalleRex.CommonData
 		{			
 			foreach (string strPropName in m_objProperyChanges.Keys)
 			{
-				if (!IgnoreProperty(strPropName))
+				if (!IgnoreProperty(strPropName) && GetType().GetProperty(strPropName).CanWrite)
 				{
 					GetType().GetProperty(strPropName).SetValue(
 						this,

@@ -81,6 +81,7 @@ namespace Valmebex.Tests.CommonData
             PWObject reservoir = PWObject.Create(ObjectType.Site, "Reservoir", north);
             PWObject.Create(ObjectType.LoggedData, "Flow", reservoir);
             PWObject pump = PWObject.Create(ObjectType.Site, "Pump", south);
+            Assert.True(root.ChildExists(pump));
             reservoir.SetCoordinates(new ValmebexPoint(2, 10));
             pump.SetCoordinates(new ValmebexPoint(4, 20));
 
@@ -96,6 +97,23 @@ namespace Valmebex.Tests.CommonData
             RemotePWObject channel = new RemotePWObject(null, ObjectType.LoggedData, "Level", site, null);
             Assert.Equal(new object[] { site }, group.Children.ToArray());
             Assert.Equal(new object[] { channel }, site.Children.ToArray());
+        }
+
+        [Fact]
+        public void ObjectsMoveToTheirNewParent()
+        {
+            PWObject root = PWObject.Create(ObjectType.Root, "All", null);
+            PWObject site = PWObject.Create(ObjectType.Site, "Reservoir", root);
+            PWObject level = PWObject.Create(ObjectType.LoggedData, "Level", null);
+
+            level.Parent = site;
+            Assert.Same(site, level.Parent);
+            Assert.Equal(new object[] { level }, site.Children.ToArray());
+
+            PWObject tower = PWObject.Create(ObjectType.Site, "Tower", null);
+            level.Parent = tower;
+            Assert.Empty(site.Children);
+            Assert.Equal(new object[] { level }, tower.Children.ToArray());
         }
 
         [Fact]
@@ -124,10 +142,13 @@ namespace Valmebex.Tests.CommonData
                 new TreeNode { Tag = PWObject.Create(ObjectType.Site, "B", root) },
                 new TreeNode { Tag = PWObject.Create(ObjectType.Group, "Z", root) },
                 new TreeNode { Tag = PWObject.Create(ObjectType.Site, "A", root) },
+                new TreeNode("Folder"),
             };
             Array.Sort(nodes, new PWObjectNodeSorter());
 
-            Assert.Equal(new[] { "Z", "A", "B" }, Array.ConvertAll(nodes, n => ((PWObject)n.Tag).Name));
+            // A node without an object, such as a folder, comes first
+            Assert.Equal(new[] { "Folder", "Z", "A", "B" }, Array.ConvertAll(nodes, n => n.Tag == null ? n.Text : ((PWObject)n.Tag).Name));
+            Assert.Equal(0, new PWObjectNodeSorter().Compare(nodes[0], nodes[0]));
         }
 
         [Fact]

@@ -1,6 +1,9 @@
 using System;
 using System.Collections;
+using System.Globalization;
+using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Xml;
 using DalleRex.CommonData;
 using Xunit;
@@ -37,6 +40,36 @@ namespace Valmebex.Tests.CommonData
             Assert.Equal(3, ((PhocusAlarmEventEntry)entries[3]).Epochs[2].CNV);
         }
 
+        [Fact]
+        public void ADerivedPumpSeriesLeavesItsEventsAloneAndEndsAtTheLastRead()
+        {
+            EventData events = new EventData();
+            events.AddEvent(new ChangeOfStateEventEntry(When, ChangeOfStateEventState.OneHighLevel, "1", false), EventDataBlockTypes.Pump);
+            events.AddEvent(new ChangeOfStateEventEntry(When.AddMinutes(10), ChangeOfStateEventState.ZeroLowLevel, "1", false), EventDataBlockTypes.Pump);
+            events.AddEventDataBlock(new ArrayList { new SystemEventEntry(When.AddMinutes(20), SystemEventState.LoggerReadBack) });
+            EventDataBlock pump = events.GetEventDataBlock(EventDataBlockTypes.Pump, "1");
+            pump.ExtraParameters["FlowRate"] = "2";
+            pump.ExtraParameters["LastRead"] = "01/03/2024 11:00:00";
+
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                LoggingFunction first = events.CreateDerivedLoggingFunction(TimeSpan.FromMinutes(15), EventDataBlockTypes.Pump, "1");
+                LoggingFunction second = events.CreateDerivedLoggingFunction(TimeSpan.FromMinutes(15), EventDataBlockTypes.Pump, "1");
+                Assert.Equal(2, pump.EventDataEntries.Count);
+                Assert.True(first.IsEqualTo(second));
+
+                LoggingFunction derived = new LoggingFunction();
+                derived.PopulateDerivedLoggingFunction(events, "Reservoir", "1", TimeSpan.FromMinutes(15), EventDataBlockTypes.Pump, When, When.AddHours(5));
+                Assert.Equal(new DateTime(2024, 3, 1, 11, 0, 0), derived.CustomValues["LoggingEndTime"]);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+
         [Theory]
         [InlineData("Rain Gauge", EventDataBlockTypes.RainGauge)]
         [InlineData("Pump", EventDataBlockTypes.Pump)]
@@ -70,6 +103,45 @@ namespace Valmebex.Tests.CommonData
             LoggerConfig clone = config.Clone();
             clone.SiteName = "Copy";
             Assert.Equal("Reservoir", config.SiteName);
+        }
+
+        [Fact]
+        public void AnEventConfigTracksItsChanges()
+        {
+            LoggingFunctionConfig function = new LoggingFunctionConfig(new ChannelConfig(new LoggerConfig("Reservoir")));
+            EventConfig limit = new EventConfig(function, EventSetupType.GreaterThanThreshold, 10, 2, 1, true);
+
+            limit.AcceptChanges();
+            Assert.False(limit.IsDirty);
+            limit.Threshold = 12;
+            Assert.Equal(new[] { "Threshold" }, limit.GetModifiedProperties());
+            limit.RejectChanges();
+            Assert.Equal(10, limit.Threshold);
+        }
+
+        [Fact]
+        public void EventsAreSavedOnceHoweverOftenTheConfigIsSaved()
+        {
+            string file = Path.Combine(Path.GetTempPath(), "config-" + Guid.NewGuid().ToString("N") + ".xml");
+            try
+            {
+                LoggerConfig config = new LoggerConfig("Reservoir") { FileName = file };
+                ChannelConfig channel = new ChannelConfig(config) { ID = "A1" };
+                LoggingFunctionConfig function = new LoggingFunctionConfig(channel) { DataInterval = TimeSpan.FromMinutes(15) };
+                function.Events.Add(new EventConfig(function, EventSetupType.GreaterThanThreshold, 10, 2, 1, true));
+                channel.LoggingFunctions.Add(function);
+                config.Channels.Add(channel);
+                File.WriteAllText(file, config.GetXMLData());
+                File.WriteAllText(file, config.GetXMLData());
+
+                LoggerConfig loaded = new LoggerConfig();
+                Assert.True(loaded.LoadXMLData(file));
+                Assert.Single(((LoggingFunctionConfig)((ChannelConfig)loaded.Channels[0]).LoggingFunctions[0]).Events);
+            }
+            finally
+            {
+                File.Delete(file);
+            }
         }
     }
 }

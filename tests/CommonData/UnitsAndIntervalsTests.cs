@@ -32,6 +32,14 @@ namespace Valmebex.Tests.CommonData
             Assert.Equal(DataUnitsEnum.Joules, DataUnitsType.Parse("Joules"));
         }
 
+        [Fact]
+        public void AUnitListsTheUnitsItConvertsTo()
+        {
+            DataUnitsEnum[] units = new DataUnitsType(DataUnitsEnum.LitresPerSecond).GetConvertableUnits().Select(u => (DataUnitsEnum)u).ToArray();
+            Assert.Contains(DataUnitsEnum.LitresPerHour, units);
+            Assert.DoesNotContain(DataUnitsEnum.Bar, units);
+        }
+
         [Theory]
         [InlineData("5 Minutes", ReadingIntervalEnum.ri5min)]
         [InlineData("15 min", ReadingIntervalEnum.ri15min)]
@@ -63,6 +71,7 @@ namespace Valmebex.Tests.CommonData
         {
             Assert.Equal("Comparison", new ReadingsType(ReadingsTypeEnum.Comparison).ToString());
             Assert.Equal("5 Minutes", new ReadingInterval(ReadingIntervalEnum.ri5min).ToString());
+            Assert.Equal(ReadingsTypeEnum.Comparison, ReadingsType.Parse(new ReadingsType(ReadingsTypeEnum.Comparison).ToString(true)));
         }
     }
 }
