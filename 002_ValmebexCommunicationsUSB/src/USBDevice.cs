@@ -526,8 +526,8 @@ namespace Valmebex.Communications.USB
         }
 
         /// <summary>
-        /// Stops first only if the device is still connected, stores the new handle, picks the device's pipes again, restarts the
-        /// loops and then raises Reconnected on the caller's thread.
+        /// Stops first only if the device is still connected, stores the new handle, picks the default pipes of the reopened
+        /// device again, restarts the loops and then raises Reconnected on the caller's thread.
         /// </summary>
         public void Reconnect(IntPtr newHandle)
         {
@@ -537,7 +537,6 @@ namespace Valmebex.Communications.USB
             }
             m_Handle = newHandle;
             // The pipes of the closed handle no longer work, so the default pipes are picked again
-            m_WinUSBDevice.RequeryDeviceInformation();
             DefaultReadPipe = null;
             DefaultWritePipe = null;
             DetectDefaultEndPoints();
@@ -774,7 +773,7 @@ namespace Valmebex.Communications.USB
         {
             if (input.Contains(BUFFER_TERM))
             {
-                int index = input.IndexOf(BUFFER_TERM);
+                int index = input.IndexOf(BUFFER_TERM, StringComparison.Ordinal);
                 return input.Substring(0, index);
             }
             else

@@ -280,6 +280,8 @@ namespace Valmebex.Communications.USB
             }
             this._devicePath = newPath;
             this._handleOpen = true;
+            // the pipes and their IDs are those of the new handle
+            RequeryDeviceInformation();
             return true;
         }
 
@@ -298,6 +300,8 @@ namespace Valmebex.Communications.USB
                 return false;
             }
             this._handleOpen = true;
+            // the pipes and their IDs are those of the new handle
+            RequeryDeviceInformation();
             return true;
         }
 

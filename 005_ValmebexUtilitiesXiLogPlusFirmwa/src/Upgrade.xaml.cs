@@ -286,7 +286,16 @@ namespace Valmebex.Utilities.XiLogPlus.FirmwareUpdater
             Thread t = new Thread(() =>
                     {
                         m_Cont = false;
-                        m_ProcessWaitEvent.WaitOne();
+                        // The update thread closes and drops its event when it ends: then there is nothing to wait for
+                        AutoResetEvent processWait = m_ProcessWaitEvent;
+                        try
+                        {
+                            if (processWait != null)
+                                processWait.WaitOne();
+                        }
+                        catch (ObjectDisposedException)
+                        {
+                        }
                     });
             t.Name = "Canceling Upgrade Thread";
             t.Start();
@@ -495,7 +504,8 @@ namespace Valmebex.Utilities.XiLogPlus.FirmwareUpdater
         /// <param name="expectedSize">The expected size of the application file.</param>
         private bool ValidateAppFile(long expectedSize)
         {
-            bool success = true;
+            // only the file listed with the expected size is valid
+            bool success = false;
 
             CurrentTask.ShowProgress = true;
             CurrentTask.IsIndeterminate = true;
@@ -511,8 +521,7 @@ namespace Valmebex.Utilities.XiLogPlus.FirmwareUpdater
                 string name = Path.GetFileName(content.Name);
 
                 if (name.ToUpper() == fileName.ToUpper())
-                    if (Convert.ToInt64(content.Size.Value) != expectedSize)
-                        success = false;
+                    success = Convert.ToInt64(content.Size.Value) == expectedSize;
             }
 
             return success;
@@ -624,9 +633,16 @@ namespace Valmebex.Utilities.XiLogPlus.FirmwareUpdater
 
             m_Cont = false;
 
-            if (m_ProcessWaitEvent != null)
+            AutoResetEvent processWait = m_ProcessWaitEvent;
+            try
             {
-                m_ProcessWaitEvent.WaitOne();
+                if (processWait != null)
+                {
+                    processWait.WaitOne();
+                }
+            }
+            catch (ObjectDisposedException)
+            {
             }
         }
 

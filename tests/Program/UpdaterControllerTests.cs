@@ -202,6 +202,21 @@ namespace Valmebex.Tests.Program
         }
 
         [Fact]
+        public void AnApplicationFileTheLoggerDoesNotListFailsTheUpgrade()
+        {
+            using (Wizard wizard = new Wizard(ThreeChannelModem))
+            {
+                wizard.Loggers.PlugIn("one", "A100");
+                // A folder in the file's place: the logger refuses the file and lists no app.hex
+                Directory.CreateDirectory(Path.Combine(wizard.Loggers.Folder("one"), "store", "app.hex"));
+                Upgrade upgrade = StartUpgrade(wizard);
+
+                Assert.True(StandInLoggers.WaitFor(() => upgrade.FailState == FailState.InvalidAppFile && !upgrade.UpgradeWorking, 30000));
+                Assert.False(upgrade.Successful);
+            }
+        }
+
+        [Fact]
         public void EveryFailStateHasItsText()
         {
             // FailStateToStringConverter shows these; WPF, which it derives from, does not load here
