@@ -1317,7 +1317,7 @@ namespace DalleRex.CommonData
                                 m_iLoggedDataRetrievalIndex = i + 1; // test to see if it is in the next one
                             else if (m_dtLoggedDataRetrievalReadingPosition >= this.m_arLoggedDataBlock[i].DataFinish.AddSeconds(dTolerance))
                                 m_iLoggedDataRetrievalIndex = i + 1;
-                            else if (m_dtLoggedDataRetrievalReadingPosition <= this.m_arLoggedDataBlock[i].DataStart.AddSeconds(-dTolerance))
+                            else if (m_dtLoggedDataRetrievalReadingPosition < this.m_arLoggedDataBlock[i].DataStart.AddSeconds(-dTolerance))
                             {
                                 m_iLoggedDataRetrievalIndex = -1; // current time is not within this query date range, exit					
                                 break;

@@ -100,7 +100,7 @@ namespace Valmebex.Tests.CommonData
             flow.GetFirstReading(out reading, out time, DataUnitsEnum.LitresPerSecond);
             flow.GetNextReading(out reading, out time);
 
-            Assert.True(flow.GetFirstReading(out reading, out time, Start, (DataUnitsType)DataUnitsEnum.LitresPerSecond, true));
+            Assert.True(flow.GetFirstReading(out reading, out time, Start, (DataUnitsType)DataUnitsEnum.LitresPerSecond, false));
             Assert.Equal(Start, time);
             Assert.Equal(1.5, reading);
         }
