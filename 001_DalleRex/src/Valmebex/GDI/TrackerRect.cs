@@ -127,9 +127,11 @@ namespace Valmebex.GDI
 
 		private void RubberRectangle(int X1, int Y1, int X2, int Y2)
         {
-			Graphics g = Graphics.FromHwnd(m_objParentControl.Handle);
-			RubberbandRectangle rubberBand = new RubberbandRectangle();
-			rubberBand.DrawXORRectangle(g, X1, Y1, X2, Y2);
+			using (Graphics g = Graphics.FromHwnd(m_objParentControl.Handle))
+			{
+				RubberbandRectangle rubberBand = new RubberbandRectangle();
+				rubberBand.DrawXORRectangle(g, X1, Y1, X2, Y2);
+			}
 		}
 		
 		private void KeyPress(object sender, KeyPressEventArgs e)
