@@ -286,19 +286,28 @@ namespace Valmebex.Utilities.XiLogPlus.FirmwareUpdater
             Thread t = new Thread(() =>
                     {
                         m_Cont = false;
-                        // The update thread closes and drops its event when it ends: then there is nothing to wait for
-                        AutoResetEvent processWait = m_ProcessWaitEvent;
-                        try
-                        {
-                            if (processWait != null)
-                                processWait.WaitOne();
-                        }
-                        catch (ObjectDisposedException)
-                        {
-                        }
+                        WaitForUpdateEnd();
                     });
             t.Name = "Canceling Upgrade Thread";
             t.Start();
+        }
+
+        /// <summary>
+        /// Waits for the update thread to end; it closes and drops its event when it does, and then there is nothing to wait for.
+        /// </summary>
+        private void WaitForUpdateEnd()
+        {
+            AutoResetEvent processWait = m_ProcessWaitEvent;
+            try
+            {
+                if (processWait != null)
+                {
+                    processWait.WaitOne();
+                }
+            }
+            catch (ObjectDisposedException)
+            {
+            }
         }
 
         /// <summary>
@@ -633,17 +642,7 @@ namespace Valmebex.Utilities.XiLogPlus.FirmwareUpdater
 
             m_Cont = false;
 
-            AutoResetEvent processWait = m_ProcessWaitEvent;
-            try
-            {
-                if (processWait != null)
-                {
-                    processWait.WaitOne();
-                }
-            }
-            catch (ObjectDisposedException)
-            {
-            }
+            WaitForUpdateEnd();
         }
 
         void Updater_LoggerConnected(object sender, LoggerConnectedEventArgs e)
