@@ -1,8 +1,4 @@
 using System;
-using System.Runtime.InteropServices;
-using Microsoft.Win32.SafeHandles;
-using System.Security.Permissions;
-using System.Runtime.CompilerServices;
 
 namespace Valmebex.Communications.USB
 {
@@ -11,7 +7,7 @@ namespace Valmebex.Communications.USB
     /// </summary>
     public partial class WinUSB
     {
-        public static byte[] ReadFromBulkPipe(IntPtr deviceHandle, ValueType pipeInformation, long bufferLength, [MarshalAs(UnmanagedType.U1)] bool useOverlappedIO)
+        public static byte[] ReadFromBulkPipe(IntPtr deviceHandle, UsbPipeInformation pipeInformation, long bufferLength, bool useOverlappedIO)
         {
             if (useOverlappedIO)
             {

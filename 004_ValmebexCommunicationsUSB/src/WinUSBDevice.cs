@@ -242,9 +242,8 @@ namespace Valmebex.Communications.USB
         {
             this._deviceSpeed = WinUSB.QueryDeviceSpeed(_deviceHandle);
             WinUSB.QueryDeviceInterface(_deviceHandle, ref this._interfaceDescriptor);
-            byte num = this._interfaceDescriptor.NumEndpoints;
             UsbPipeInformation info = new UsbPipeInformation();
-            WinUSBPipe[] array = new WinUSBPipe[num];
+            WinUSBPipe[] pipes = new WinUSBPipe[this._interfaceDescriptor.NumEndpoints];
             for (int i = 0; i < this._interfaceDescriptor.NumEndpoints; i++)
             {
                 WinUSB.QueryPipeInformation(_deviceHandle, (byte)i, ref info);
@@ -253,14 +252,14 @@ namespace Valmebex.Communications.USB
                     case UsbPipeType.Control:
                     case UsbPipeType.Isochronous:
                     case UsbPipeType.Interrupt:
-                        array[i] = new WinUSBPipe(_deviceHandle, info);
+                        pipes[i] = new WinUSBPipe(_deviceHandle, info);
                         break;
                     case UsbPipeType.Bulk:
-                        array[i] = new WinUSBBulkPipe(_deviceHandle, info);
+                        pipes[i] = new WinUSBBulkPipe(_deviceHandle, info);
                         break;
                 }
             }
-            this._pipeInformation = array;
+            this._pipeInformation = pipes;
         }
 
         /// <summary>
@@ -317,7 +316,7 @@ namespace Valmebex.Communications.USB
             {
                 for (int i = 0; i < this._interfaceDescriptor.NumEndpoints; i++)
                 {
-                    ((WinUSBPipe[])_pipeInformation.Clone())[i].AbortPipe();
+                    _pipeInformation[i].AbortPipe();
                 }
 
                 SetLastError(0);
@@ -384,7 +383,7 @@ namespace Valmebex.Communications.USB
         /// anything happens in this class</param>
         /// <seealso cref="Close"/>
         /// <seealso cref="Dispose" />
-        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+        protected virtual void Dispose(bool disposing)
         {
             this.Close();
         }

@@ -183,11 +183,11 @@ namespace Valmebex.Communications.USB
         /// Reads once from the pipe
         /// </summary>
         /// <returns>The bytes transferred, an empty array when none were</returns>
-        public static byte[] ReadFromBulkPipeSynchronous(IntPtr deviceHandle, ValueType pipeInformation, long bufferLength)
+        public static byte[] ReadFromBulkPipeSynchronous(IntPtr deviceHandle, UsbPipeInformation pipeInformation, long bufferLength)
         {
             byte[] buffer = new byte[bufferLength];
             uint transferred;
-            if (WinUsb_ReadPipe(deviceHandle, ((UsbPipeInformation)pipeInformation).PipeId, buffer, (uint)bufferLength, out transferred, IntPtr.Zero) == 0)
+            if (WinUsb_ReadPipe(deviceHandle, pipeInformation.PipeId, buffer, (uint)bufferLength, out transferred, IntPtr.Zero) == 0)
             {
                 transferred = 0;
             }
@@ -198,7 +198,7 @@ namespace Valmebex.Communications.USB
         /// Reads once from the pipe with overlapped IO, waiting for a pending read to complete
         /// </summary>
         /// <returns>The bytes transferred, an empty array when none were</returns>
-        public static byte[] ReadFromBulkPipeOverlapped(IntPtr deviceHandle, ValueType pipeInformation, long bufferLength)
+        public static byte[] ReadFromBulkPipeOverlapped(IntPtr deviceHandle, UsbPipeInformation pipeInformation, long bufferLength)
         {
             IntPtr buffer = Marshal.AllocHGlobal((int)bufferLength);
             IntPtr overlapped = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(System.Threading.NativeOverlapped)));
@@ -210,7 +210,7 @@ namespace Valmebex.Communications.USB
                     state.EventHandle = done.SafeWaitHandle.DangerousGetHandle();
                     Marshal.StructureToPtr(state, overlapped, false);
                     uint transferred;
-                    if (WinUsb_ReadPipe(deviceHandle, ((UsbPipeInformation)pipeInformation).PipeId, buffer, (uint)bufferLength, out transferred, overlapped) == 0)
+                    if (WinUsb_ReadPipe(deviceHandle, pipeInformation.PipeId, buffer, (uint)bufferLength, out transferred, overlapped) == 0)
                     {
                         if (Marshal.GetLastWin32Error() != (int)OverlappedIOState.IOPending ||
                             WinUsb_GetOverlappedResult(deviceHandle, overlapped, out transferred, 1) == 0)
