@@ -378,7 +378,7 @@ namespace Valmebex.Communications.USB
         /// </summary>
         public bool SendAsync(string a_Data, bool a_WaitForPrompt)
         {
-            USBEvents.NotifyCommsEventOccured(this, string.Format("Sending Async @ USBDevice.", new object[0]), MessageType.Detailed);
+            USBEvents.NotifyCommsEventOccured(this, "Sending Async @ USBDevice.", MessageType.Detailed);
             // Appending the terminator here and trimming it again below keeps it in the echo entry
             // while the wire gets a carriage return instead.
             if (a_Data.Length > 0)
@@ -394,7 +394,7 @@ namespace Valmebex.Communications.USB
             }
             bool success = false;
 
-            USBEvents.NotifyCommsEventOccured(this, string.Format("Entered USBDevice Write lock.", new object[0]), MessageType.Detailed);
+            USBEvents.NotifyCommsEventOccured(this, "Entered USBDevice Write lock.", MessageType.Detailed);
             byte[] data = null;
             if (a_Data.Length > 0)
             {
@@ -417,7 +417,7 @@ namespace Valmebex.Communications.USB
                 ReadyForInput = false;
                 success = DefaultWritePipe.WriteToPipe(data);
             }
-            USBEvents.NotifyCommsEventOccured(this, string.Format("Exited USBDevice Write lock.", new object[0]), MessageType.Detailed);
+            USBEvents.NotifyCommsEventOccured(this, "Exited USBDevice Write lock.", MessageType.Detailed);
 
             if (success == false)
             {
@@ -480,13 +480,13 @@ namespace Valmebex.Communications.USB
             IsReadPaused = false;
             if (!ReadyForInput)
             {
-                USBEvents.NotifyCommsEventOccured(this, string.Format("Requesting prompt...", new object[0]), MessageType.Basic);
+                USBEvents.NotifyCommsEventOccured(this, "Requesting prompt...", MessageType.Basic);
                 SimulateEcho("Requesting prompt...");
                 SendAsync(string.Empty, false);
             }
             else
             {
-                USBEvents.NotifyCommsEventOccured(this, string.Format("Prompt already avaliable.", new object[0]), MessageType.Basic);
+                USBEvents.NotifyCommsEventOccured(this, "Prompt already avaliable.", MessageType.Basic);
             }
             waitForPromptEvent.WaitOne(4000);
 
@@ -517,7 +517,7 @@ namespace Valmebex.Communications.USB
                 else
                 {
                     returnValue.Add(tempString);
-                    tempString = string.Format("{0}", currentChar);
+                    tempString = currentChar.ToString();
 
                 }
             }
@@ -601,11 +601,11 @@ namespace Valmebex.Communications.USB
 
             if (!IsRunning)
             {
-                USBEvents.NotifyCommsEventOccured(this, string.Format("USBDevice handle closed", new object[0]), MessageType.Detailed);
+                USBEvents.NotifyCommsEventOccured(this, "USBDevice handle closed", MessageType.Detailed);
             }
             else
             {
-                USBEvents.NotifyCommsEventOccured(this, string.Format("USBDevice handle FAILED to close", new object[0]), MessageType.Detailed);
+                USBEvents.NotifyCommsEventOccured(this, "USBDevice handle FAILED to close", MessageType.Detailed);
             }
 
         }
@@ -672,7 +672,6 @@ namespace Valmebex.Communications.USB
             // Marks the reader active so that Start launches no second reader until this method
             // returns.
             m_IsReading = true;
-            EventWaitHandle cancelEvent = new EventWaitHandle(false, EventResetMode.ManualReset);
             // Collects the data chunks since the last prompt; when the prompt arrives it becomes
             // the Response entry and is emptied. Reads "12.5\r\n\0" and then "\r\n> \0" give data
             // "12.5\r\n", then response "12.5", then a prompt entry.
@@ -761,7 +760,6 @@ namespace Valmebex.Communications.USB
                     Thread.Sleep(1); //Try to make the system fire every millisecond when operating at speed.
                 }
             }
-            cancelEvent.Close();
             m_IsReading = false;
         }
 
@@ -836,7 +834,6 @@ namespace Valmebex.Communications.USB
         /// </summary>
         private void AddToOutputQueue(OutputEntry output)
         {
-            DateTime currentTime = DateTime.Now;
             lock (outputLock)
             {
                 m_OutputQueue.Enqueue(output);
