@@ -242,7 +242,7 @@ namespace Valmebex.Utilities.XiLogPlus.FirmwareUpdater
         private void Page_Navigate(object sender, NavigationEventArgs e)
         {
             //sender should be currentpage
-            if (sender == (object)CurrentPage)
+            if (sender == CurrentPage)
             {
                 switch (e.NavigationType)
                 {

@@ -1,5 +1,6 @@
 using Valmebex.UILibrary.Wpf;
 using System;
+using Valmebex.Utilities.XiLogPlus.FirmwareUpdater.Properties;
 namespace Valmebex.Utilities.XiLogPlus.FirmwareUpdater
 {
     /// <summary>
@@ -347,10 +348,10 @@ namespace Valmebex.Utilities.XiLogPlus.FirmwareUpdater
     {
         #region Fields
         MVVM.SafeObservable<LoggerPropertyVM> m_Properties = new MVVM.SafeObservable<LoggerPropertyVM>();
-        LoggerPropertyVM m_SiteName = new LoggerPropertyVM(global::Valmebex.Utilities.XiLogPlus.FirmwareUpdater.Properties.Resources.SiteName, string.Empty);
-        LoggerPropertyVM m_SerialNumber = new LoggerPropertyVM(global::Valmebex.Utilities.XiLogPlus.FirmwareUpdater.Properties.Resources.SerialNumber, string.Empty);
-        LoggerPropertyVM m_CurrentVersion = new LoggerPropertyVM(global::Valmebex.Utilities.XiLogPlus.FirmwareUpdater.Properties.Resources.CurrentFirmwareVersion, string.Empty);
-        LoggerPropertyVM m_NewVersion = new LoggerPropertyVM(global::Valmebex.Utilities.XiLogPlus.FirmwareUpdater.Properties.Resources.NewFirmwareVersion, string.Empty);
+        LoggerPropertyVM m_SiteName = new LoggerPropertyVM(Resources.SiteName, string.Empty);
+        LoggerPropertyVM m_SerialNumber = new LoggerPropertyVM(Resources.SerialNumber, string.Empty);
+        LoggerPropertyVM m_CurrentVersion = new LoggerPropertyVM(Resources.CurrentFirmwareVersion, string.Empty);
+        LoggerPropertyVM m_NewVersion = new LoggerPropertyVM(Resources.NewFirmwareVersion, string.Empty);
         #endregion
         #region Properties
         public MVVM.SafeObservable<LoggerPropertyVM> Properties
@@ -371,7 +372,7 @@ namespace Valmebex.Utilities.XiLogPlus.FirmwareUpdater
             m_Properties.Add(m_SerialNumber);
             m_Properties.Add(m_CurrentVersion);
             m_Properties.Add(m_NewVersion);
-            NextText = global::Valmebex.Utilities.XiLogPlus.FirmwareUpdater.Properties.Resources.Page4_Upgrade;
+            NextText = Resources.Page4_Upgrade;
         }
 
         private void RefreshProperties()
@@ -383,7 +384,7 @@ namespace Valmebex.Utilities.XiLogPlus.FirmwareUpdater
             }
             else
             {
-                m_SiteName.Value = global::Valmebex.Utilities.XiLogPlus.FirmwareUpdater.Properties.Resources.None;
+                m_SiteName.Value = Resources.None;
             }
 
             if (Updater.SelectedLogger != null &&
@@ -393,7 +394,7 @@ namespace Valmebex.Utilities.XiLogPlus.FirmwareUpdater
             }
             else
             {
-                m_SerialNumber.Value = global::Valmebex.Utilities.XiLogPlus.FirmwareUpdater.Properties.Resources.NotSupported;
+                m_SerialNumber.Value = Resources.NotSupported;
             }
 
             if (Updater.SelectedLogger != null &&
@@ -403,7 +404,7 @@ namespace Valmebex.Utilities.XiLogPlus.FirmwareUpdater
             }
             else
             {
-                m_CurrentVersion.Value = global::Valmebex.Utilities.XiLogPlus.FirmwareUpdater.Properties.Resources.NotSupported;
+                m_CurrentVersion.Value = Resources.NotSupported;
             }
 
             if (Updater.SelectedLogger != null &&
@@ -413,7 +414,7 @@ namespace Valmebex.Utilities.XiLogPlus.FirmwareUpdater
             }
             else
             {
-                m_NewVersion.Value = global::Valmebex.Utilities.XiLogPlus.FirmwareUpdater.Properties.Resources.NotSupported;
+                m_NewVersion.Value = Resources.NotSupported;
             }
         }
 

@@ -329,14 +329,14 @@ namespace Valmebex.Utilities.XiLogPlus.FirmwareUpdater
 
             Thread.Sleep(100);
 
-            FileStream FIS = null;
+            FileStream fileStream = null;
             BinaryReader binReader = null;
             FileInfo fi = new FileInfo(filePath);
             if (fi.Exists)
             {
                 // Shared for reading only, so that nothing changes the file while it is sent
-                FIS = new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.Read);
-                binReader = new BinaryReader(FIS);
+                fileStream = new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.Read);
+                binReader = new BinaryReader(fileStream);
                 fileLength = fi.Length;
             }
             else
@@ -344,10 +344,9 @@ namespace Valmebex.Utilities.XiLogPlus.FirmwareUpdater
                 return false;
             }
 
-            long fileLengthLeft = FIS.Length;
             long totalWritten = 0;
 
-            while (FIS.Position < FIS.Length)
+            while (fileStream.Position < fileStream.Length)
             {
                 if (Updater.SelectedLogger == null || !Updater.SelectedLogger.IsConnected)
                 {
@@ -381,9 +380,8 @@ namespace Valmebex.Utilities.XiLogPlus.FirmwareUpdater
                 }
 
                 totalWritten += sent;
-                fileLengthLeft -= sent;
 
-                CurrentTask.Progress = GetFileProgress(totalWritten, FIS.Length);
+                CurrentTask.Progress = GetFileProgress(totalWritten, fileStream.Length);
                 CurrentTask.AdditionalInfo = string.Format("{0}%", Convert.ToInt32(CurrentTask.Progress));
             }
 
@@ -582,9 +580,7 @@ namespace Valmebex.Utilities.XiLogPlus.FirmwareUpdater
             dateandtime.LoggerTime.Value = DateTime.Now;
 
             List<EventReport> evReports = new List<EventReport>();
-            bool retVal = Updater.SelectedLogger.SendCommand(dateandtime, evReports);
-
-            return retVal;
+            return Updater.SelectedLogger.SendCommand(dateandtime, evReports);
         }
 
         /// <summary>
