@@ -1,206 +1,511 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
+using System.Xml;
+using Valmebex.Utilities;
 
 namespace DalleRex.CommonData
 {
-	[System.Serializable]
-	public abstract class BasePWObject : IComparable
+	/// <summary>
+	/// PWObject: this object contains all the functionality of a PW object
+    /// </summary>
+    [Serializable]
+	public class PWObject : BasePWObject
 	{
-		#region Private Member Data for Setting and Property
-        public delegate int CompareEventHandler(BasePWObject objPWObject1, BasePWObject objPWObject2);
+        public static bool M_bIsDalleRex = false;
 
-        private string				m_LoggerFamily           =	"";
-		private string				m_phoneNumber			 =	"";
-		private BasePWObject		m_Parent;
-		private ObjectType			m_DataType;
-		private ObjectType			m_SubDataType;
-		protected ArrayList			m_Children;
-		private string				m_strName				 =	"";
-		private DateTime			m_DataStart				 =	new DateTime(0);
-		private DateTime			m_DataEnd				 =	new DateTime(0);
-		private string				m_SerialNumber			 =  string.Empty;
-		private string				m_SiteID				 =	string.Empty;
-		private bool				m_IsExpanded			 =  false;
-		private string				m_Notes;
-		#endregion
+		#region Private Variables and Properties
+        DateTime m_dtSelectedDataStart  = new DateTime(0);
+		DateTime m_dtSelectedDataEnd    = new DateTime(0);
+        GenericDictionary m_CustomValues;
+        public ArrayList m_ForwardDerivedSites    = new ArrayList();
+        public ArrayList m_BackwardDerivedSites   = new ArrayList();
 
-		#region Constructors
-		protected	BasePWObject(			ObjectType	a_enuObjectType	,
-											  string	a_strName		,
-											  BasePWObject	a_objParentPWObject
-										)
-		{
-			m_DataType											=	a_enuObjectType;
-			m_strName											=	a_strName;
-			m_Parent											=	a_objParentPWObject;
-		}
-		#endregion
+        private bool m_bIsDerivedSite = false;
 
-        #region Events
-        public static event CompareEventHandler CompareEvent;
+        ValmebexPoint m_Cordinates = null;
+		#endregion 
+
+        #region Constructor
+        protected PWObject(ObjectType a_enuObjectType, string a_strName, PWObject a_objParentPWObject)
+            : base(a_enuObjectType, a_strName, a_objParentPWObject)
+        {
+            ReferencedChildren = new List<PWObject>();
+        }
         #endregion
-        #region Properties
-        public abstract DateTime SelectedDataStart { get; set; }
-        public abstract DateTime SelectedDataEnd { get; set; }
-        public BasePWObject Parent                      { get { return m_Parent;  } set { 
-            if (m_Parent != null) m_Parent.Children.Remove(this);
-            m_Parent = value;
-            if (m_Parent != null) m_Parent.Children.Add(this);
-                 } }
-		public ObjectType DataObjectType				{ get { return m_DataType;  } }
-		public ObjectType SubDataObjectType    			{ get { return m_SubDataType;} set { m_SubDataType = value; } }
-		public string Notes								{ get { return m_Notes;  } set { m_Notes = value; } }
-		public DateTime DataStart						{ get { return m_DataStart;  } set { m_DataStart = value; } }
-		public DateTime DataEnd							{ get { return m_DataEnd;  } set { m_DataEnd = value; } }
-        public virtual string ToolTipText
+
+        #region Propeties
+        public string Location { get; set; }
+
+        public PWObject ReferencedParent { get; set; }
+        public List<PWObject> ReferencedChildren { get; private set; }
+
+        public bool IsReferenced { get { return ReferencedParent != null; } }
+        public bool HasReferencedChildren { get { return ReferencedChildren.Count > 0; } }
+        #endregion
+        
+        #region On Event
+        public delegate void OnEventDelegate(PWObject pwObject, EventData eventData);
+
+        public event OnEventDelegate OnEvent;
+
+
+
+        public void CallOnEvent(EventData eventData)
+        {
+            if (OnEvent != null)
+                OnEvent(this, eventData);
+        }
+        #endregion
+
+        #region On DragStart
+        public delegate void OnDragStartDelegate(PWObject pwObject);
+
+        public static event OnDragStartDelegate OnDragStart;
+
+        public static void CallOnDragStart(PWObject pwObject)
+        {
+            if (OnDragStart != null)
+                OnDragStart(pwObject);
+        }
+        #endregion
+
+        #region Point Cordinates
+
+        public void SetCoordinates(ValmebexPoint point) 
+        {
+            m_Cordinates = point;
+        }
+
+        public ValmebexPoint GetCoordinates() 
+        {
+            return m_Cordinates; 
+        }
+        #endregion
+
+        #region CustomValues
+        public GenericDictionary CustomValues
+        {
+            set { m_CustomValues = value; }
+            get
+            {
+                if (m_CustomValues == null)
+                    m_CustomValues = new GenericDictionary();
+                return m_CustomValues; 
+            }
+        }
+        #endregion
+
+        #region Logic functions
+
+        public bool IsFromDerivedSite()
+        {
+            PWObject pwobject = Parent != null ? Parent as PWObject : null;
+            return (pwobject != null && pwobject.IsDerivedSite);
+        }
+
+        //Return true if site is object
+        public bool IsSite()
+        {
+            return DataObjectType == ObjectType.Site;
+        }
+
+        //Return true if data logging function is object
+        public bool IsLoggingFunction()
+        {
+            return DataObjectType == ObjectType.LoggedData;
+        }
+
+        //Is the object a leaf node in the tree
+        public bool IsLeafNode()
+        {
+            return (DataObjectType == ObjectType.SetupData) || (DataObjectType == ObjectType.LoggedData) || (DataObjectType == ObjectType.EventData);
+        }
+
+        //Get the fileName of both DalleRex and Yukon derived sites
+        public static string GetDerivedSiteFileName(string name)
+        {
+            return name + ".DerivedSite.xml";
+        }
+        #endregion
+
+        public override string ToolTipText
         {
             get
             {
-                string logger = this.DataObjectType == ObjectType.Site ? (this.LoggerFamily.Equals("DeltaSeries") ? Language.srDeltaSeries : this.LoggerFamily) : string.Empty;
-                string name = this.DataObjectType == ObjectType.Site ? string.Format("{0} {1}", logger, this.Name) : string.Empty;
-                string mob = this.DataObjectType == ObjectType.Site ? (!string.IsNullOrEmpty(this.PhoneNumber) ? string.Format("\r\n {0}\t : {1}", Language.srMob, this.PhoneNumber) : string.Empty) : string.Empty;
-                string siteID = this.DataObjectType == ObjectType.Site ? (!string.IsNullOrEmpty(this.SiteID) ? string.Format("\r\n {0}\t : {1}", Language.srSiteID, this.SiteID) : string.Empty) : string.Empty;
-                string serial = this.DataObjectType == ObjectType.Site ? (!string.IsNullOrEmpty(this.SerialNumber) ? string.Format("\r\n {0}\t : {1}", Language.srSerial, this.SerialNumber) : string.Empty) : string.Empty;
-                return this.DataObjectType == ObjectType.Site ? string.Format("{0}{1}{2}{3}", name, mob, siteID, serial) : this.Name;
+                String strTooltip = base.ToolTipText;
+                if (GetCoordinates() != null)
+                {
+                    strTooltip += "\n" + GetCoordinates().ToString();
+                }
+                return strTooltip;
             }
         }
-		public string DataObjectTypeDesc
-		{
-			get
-			{
-				string strDesc						=						"";
-				switch(this.DataObjectType)
-				{
-					case ObjectType.Root:						strDesc			   = "Root";					break;
-					case ObjectType.Group:						strDesc			   = "Group";					break;
-					case ObjectType.SubGroup:					strDesc			   = "Sub Group";				break;
-					case ObjectType.Site:						strDesc			   = "Site";					break;
-					case ObjectType.LoggedData:					strDesc			   = "Logged Data";				break;
-					case ObjectType.SetupData:					strDesc			   = "Setup Data";				break;
-					case ObjectType.EventData:					strDesc			   = "Event Data";				break;
-				}
 
-				return strDesc;
-			}
-		}
-		public string Name												{ get { return m_strName; }
-																		  set { m_strName = value; } }
-		public string Path
-		{
-			get
-			{
-				string strPath					                        = "";
-				BasePWObject						objPWObject					= this.Parent;
+        #region IsDerivedSite
+        // used to controll if a site should write data to file or not, a derived site should not write to file it it is not created
+        //direclty from the data in a derived file
 
-				while(objPWObject != null)
-				{
-					strPath			= string.Format("{0}\\{1}", 
-						(int)objPWObject.DataObjectType > (int)ObjectType.SubGroup ? objPWObject.Name : objPWObject.DataObjectTypeDesc,
-						strPath);
-					objPWObject		= objPWObject.Parent;
-				}
-
-				return strPath;
-			}
-		}
-		public string FullName											{ get { return this.Path + this.Name; }	}
-		public string LongName											{ get { return GetLongName();										} }
-		public string LoggerFamily                                      { get { return this.m_LoggerFamily;                                 } 
-                                                                          set { this.m_LoggerFamily = value;                                } }
-		public string PhoneNumber                                       { get { return this.m_phoneNumber;                                  } 
-                                                                          set { this.m_phoneNumber = value;                                 } }
-        public string SerialNumber                                      { get { return this.m_SerialNumber;                                 } 
-                                                                          set { this.m_SerialNumber = value;                                } }
-        public string SiteID                                            { get { return this.m_SiteID;                                       } 
-                                                                          set { this.m_SiteID = value;                                      } }
-        public ArrayList Children                                       { get { if (m_Children == null) m_Children = new ArrayList();
-                                                                                return m_Children;                                          }
-                                                                          set { m_Children = value;                                         } }
-        public bool IsExpanded                                          { get { return m_IsExpanded;                                        }
-                                                                          set { m_IsExpanded = value;                                       } }
-		#endregion
-
-        #region Member Functions
-        public BasePWObject GetAssociatedSite()
-		{
-			BasePWObject	objPWObject						=				null;
-
-			if((int)this.DataObjectType > (int)ObjectType.Site)
-			{
-				objPWObject									=				this.Parent;
-			}
-			else if(this.DataObjectType == ObjectType.Site)
-			{
-				objPWObject									=				this;
-			}
-
-			return objPWObject;
-		}
-		#endregion
-
-		#region override System.Obect
-		public override string ToString()
-		{
-			return this.Name;
-		}
-		public int CompareTo(object obj)
+        public bool IsDerivedSite
         {
-            if (CompareEvent == null)
-                return this.ToString().CompareTo(((BasePWObject)obj).ToString());
-
-            return CompareEvent(this, obj as BasePWObject);
+            get { return m_bIsDerivedSite; }
+            set { m_bIsDerivedSite = value; }
         }
-		#endregion
-		
-		protected virtual string GetLongName()
-		{
-			string name							   = this.Name;
-			if((int)this.DataObjectType > (int)ObjectType.Site)
-			{
-				name							   = string.Format("{0} - {1}", this.Parent.Name, name);
-			}
-			return name;
-		}
+        #endregion
 
-        public bool ChildExists(BasePWObject child)
+		#region SelectedDataStart
+		/// <summary>
+		/// Start of data selection
+        /// </summary>
+        public override DateTime SelectedDataStart
         {
-            foreach (BasePWObject item in this.Children)
+            get { return m_dtSelectedDataStart; }
+            set 
+            { 
+                m_dtSelectedDataStart = value;
+                RecurseObjects(SetSelectedDataStart, this);
+            }
+        }
+        #endregion
+
+        #region SelectedDataEnd
+        /// <summary>
+        /// End of data selection
+        /// </summary>
+        public override DateTime SelectedDataEnd
+        {
+            get { return m_dtSelectedDataEnd; }
+            set
             {
-                if (item == child)
-                    return true;
-                else if (item.ChildExists(child))
-                    return true;
+                m_dtSelectedDataEnd = value;
+                RecurseObjects(SetSelectedDataEnd, this);
             }
-
-            return false;
         }
+        #endregion
+
+        #region Static method: Create
+		/// <summary>
+		/// Create new PWObject
+		/// </summary>
+		/// <param name="a_enuObjectType">ObjectType of the new object</param>
+		/// <param name="a_strName">Name of new object</param>
+		/// <param name="a_objParentPWObject">Parent of the new object</param>
+        public static PWObject Create(ObjectType a_enuObjectType, string a_strName, PWObject a_objParentPWObject)
+        {
+            return Create(a_enuObjectType, a_strName, a_objParentPWObject, false);
+        }
+
+
+        // Overload to creation method so that an extra/optiona parameter can be passed to set the isExpanded property
+        public static PWObject Create(ObjectType a_enuObjectType, string a_strName, PWObject a_objParentPWObject, bool isExpanded)
+        {
+            PWObject objPWObject = new PWObject(a_enuObjectType, a_strName, a_objParentPWObject);
+            objPWObject.IsExpanded = isExpanded;
+            if (objPWObject.Parent != null)
+            {
+                objPWObject.Parent.Children.Add(objPWObject);
+                // sort the children on creation, so that all objects are in name order.
+                objPWObject.Parent.Children.Sort();
+            }
+            return objPWObject;
+        }
+        #endregion
+
+        /// <summary>
+        /// Find the object of one of the given types that is this pwObject or one of its ancestors
+        /// </summary>
+        /// <returns></returns>
+        public PWObject GetObjectOfType(object[] types)
+        {
+            return GetObjectOfType(this, types);
+        }
+
+        public bool IsEqualTo(PWObject pwObject)
+        {
+            return pwObject != null && this.FullName == pwObject.FullName;
+        }
+
+        public PWObject GetObjectOfType(PWObject pwObject, object[] types)
+        {
+            if (pwObject == null)
+                return null;
+
+            foreach (ObjectType type in types)
+                if (pwObject.DataObjectType == type)
+                    return pwObject;
+
+            return GetObjectOfType(pwObject.Parent as PWObject, types);
+        }
+
+        public override string ToString()
+        {
+            return FullName;
+        }
+
+        public PWObject Clone()
+        {
+            return (PWObject)this.MemberwiseClone();
+        }
+
+
+        #region Tree Traversal
+        public delegate bool PredicateDelegate(PWObject pwObject);
+
+        public List<PWObject> Select(PredicateDelegate Predicate, bool bDerivedSites)
+        {
+            List<PWObject> list = new List<PWObject>();
+            if (Predicate(this))
+                list.Add(this);
+            SelectChildren(Predicate, bDerivedSites, list);
+            return list;
+        }
+
+        public PWObject SelectChild(PredicateDelegate Predicate)
+        {
+            foreach (PWObject pwObject in Children)
+            {
+                if (Predicate(pwObject))
+                    return pwObject;
+            }
+            return null;
+        }
+
+        private void SelectChildren(PredicateDelegate Predicate, bool bDerivedSites, List<PWObject> list)
+        {
+            ArrayList children = bDerivedSites ? IsLoggingFunction() ? (Parent as PWObject).m_ForwardDerivedSites : m_ForwardDerivedSites : Children;
+            
+            foreach (PWObject pwObject in children)
+            {
+                if (Predicate(pwObject) && !list.Contains(pwObject))
+                    list.Add(pwObject);
+                pwObject.SelectChildren(Predicate, bDerivedSites, list);
+            }
+        }
+
+        public delegate PWObject RecurseObjectsHandler(PWObject a_objPWObject, object a_objData);
+        public PWObject RecurseObjects(RecurseObjectsHandler OnRecurseObjectsHandler, object a_objData)
+        {
+            PWObject objPWObject = OnRecurseObjectsHandler(this, a_objData);
+            if (objPWObject == null && m_Children != null)
+            {
+                foreach (PWObject pwobject in m_Children)
+                {
+                    objPWObject = pwobject.RecurseObjects(OnRecurseObjectsHandler, a_objData);
+                    if (objPWObject != null)
+                        break;
+                }
+            }
+            return objPWObject;
+        }
+        #endregion
+
+        #region Tree manipulation
+        //This function is a callback from RecurseObjects() when the start time of the parent object is set.
+        PWObject SetSelectedDataStart(PWObject a_objPWObject, Object a_objOriginatingPWObject)
+        {
+            a_objPWObject.m_dtSelectedDataStart = (a_objOriginatingPWObject as PWObject).SelectedDataStart;
+            return null;
+        }
+
+        //This function is a callback from RecurseObjects() when the end time of the parent object is set.
+        PWObject SetSelectedDataEnd(PWObject a_objPWObject, Object a_objOriginatingPWObject)
+        {
+            a_objPWObject.m_dtSelectedDataEnd = (a_objOriginatingPWObject as PWObject).SelectedDataEnd;
+            return null;
+        }
+
+        /// <summary>
+        /// Used to reset selected date ranges for objects.
+        /// </summary>
+        public void UpdateSelectedChildDates()
+        {
+            SelectedDataStart = SelectedDataStart;
+            SelectedDataEnd = SelectedDataEnd;
+        }
+        #endregion
+
+        #region Load/Save
+        public void OnLoad(XmlDocument xmlDocument)
+        {
+            if (DataObjectType == ObjectType.Site)
+            {
+                m_Cordinates = ValmebexPoint.OnLoad(xmlDocument);
+            }
+        }
+
+        public void OnSave(XmlDocument xmlDocument)
+        {
+            if (m_Cordinates != null)
+                m_Cordinates.OnSave(xmlDocument);
+            else
+                RemoveSiteProperty(xmlDocument, ValmebexPoint.M_ConfigSectionName);
+        }
+        #endregion
+
+        #region Aux methods
+        public static Dictionary<string, string> LoadProperties(XmlDocument doc, string sectionName, bool bAttributes)
+        {
+            List<Dictionary<string, string>> sections = BaseLoadProperties(doc, sectionName, bAttributes);
+            if (sections == null)
+                return null;
+            return sections[0];
+        }
+
+        public static List<Dictionary<string, string>> BaseLoadProperties(XmlDocument doc, string sectionName, bool bAttributes)
+        {
+            XmlNodeList nodeList = doc.GetElementsByTagName(sectionName);
+
+            //If the XmlDocument doesn't contain the section
+            if (nodeList == null || nodeList.Count == 0)
+                return null;
+
+            List<Dictionary<string, string>> sections = new List<Dictionary<string, string>>();
+            XmlElement node = doc.GetElementsByTagName("LoggerConfig")[0] as XmlElement;
+            foreach (XmlElement childNode in node)
+            {
+                if (childNode.Name == sectionName)
+                {
+                    Dictionary<string, string> properties = new Dictionary<string, string>();
+                    if (bAttributes)
+                    {
+                        foreach (XmlNode attribute in childNode.Attributes)
+                        {
+                            properties[attribute.Name] = attribute.Value.Replace("&amp;", "&");
+                        }
+                    }
+                    else
+                    {
+                        foreach (XmlNode valueNode in childNode)
+                        {
+                            properties[valueNode.Name] = valueNode.InnerText.Replace("&amp;", "&");
+                        }
+                    }
+                    sections.Add(properties);
+                }
+            }
+            return sections;
+        }
+
+        public static void SaveSiteProperties(XmlDocument doc, Dictionary<string, string> properties, string sectionName, bool bAttributes)
+        {
+            List<Dictionary<string, string>> list = new List<Dictionary<string, string>>();
+            list.Add(properties);
+            BaseSaveSiteProperties(doc, list, sectionName, bAttributes);
+        }
+
+        public static void RemoveSiteProperty(XmlDocument doc, string sectionName)
+        {
+            XmlElement xmlElement = doc.GetElementsByTagName("LoggerConfig")[0] as XmlElement;
+            List<XmlElement> elementsToRemove = new List<XmlElement>();
+            foreach (XmlElement element in xmlElement)
+            {
+                if (element.Name == sectionName)
+                {
+                    elementsToRemove.Add(element);
+                }
+            }
+            foreach (XmlElement element in elementsToRemove)
+            {
+                xmlElement.RemoveChild(element);
+            }
+        }
+
+        public static void BaseSaveSiteProperties(XmlDocument doc, List<Dictionary<string, string>> properties, string sectionName, bool bAttributes)
+        {
+            XmlElement node = doc.GetElementsByTagName("LoggerConfig")[0] as XmlElement;
+            RemoveSiteProperty(doc, sectionName);
+
+            foreach (Dictionary<string, string> tmpProperties in properties)
+            {
+
+                XmlElement newChildNode = doc.CreateElement(sectionName);
+                node.AppendChild(newChildNode);
+                foreach (string key in tmpProperties.Keys)
+                {
+                    string value = tmpProperties[key].Replace("&", "&amp;");
+                    if (bAttributes)
+                    {
+                        XmlAttribute newAttribute = doc.CreateAttribute(key);
+                        newAttribute.Value = value;
+                        newChildNode.Attributes.Append(newAttribute);
+                    }
+                    else
+                    {
+                        XmlElement newRawTextNode = doc.CreateElement(key);
+                        newRawTextNode.InnerText = value;
+                        newChildNode.AppendChild(newRawTextNode);
+                    }
+                }
+            }
+        }
+        #endregion
+
+        #region Get methods
+        public List<PWObject> GetMappedLoggers()
+        {
+            List<PWObject> list = GetLoggers();
+            return list.FindAll(delegate(PWObject pwObject)
+            {
+                return pwObject.GetCoordinates() != null;
+            });
+        }
+
+        public List<PWObject> GetLoggers()
+        {
+            return Select(delegate(PWObject pwObject)
+            {
+                return (pwObject.DataObjectType == ObjectType.Site);
+            }, false);
+        }
+
+        public ValmebexPoint GetMapCentre()
+        {
+            List<PWObject> list = GetMappedLoggers();
+            if (list.Count == 0)
+            {
+                return null;
+            }
+            double maxLongitude = double.MinValue;
+            double maxLatitude = double.MinValue;
+            double minLongitude = double.MaxValue;
+            double minLatitude = double.MaxValue;
+            foreach (PWObject logger in list)
+            {
+                maxLongitude = (logger.GetCoordinates().m_x > maxLongitude) ? logger.GetCoordinates().m_x : maxLongitude;
+                maxLatitude = (logger.GetCoordinates().m_y > maxLatitude) ? logger.GetCoordinates().m_y : maxLatitude;
+                minLongitude = (logger.GetCoordinates().m_x < minLongitude) ? logger.GetCoordinates().m_x : minLongitude;
+                minLatitude = (logger.GetCoordinates().m_y < minLatitude) ? logger.GetCoordinates().m_y : minLatitude;
+            }
+            return new ValmebexPoint(minLongitude + ((maxLongitude - minLongitude) / 2.0), minLatitude + ((maxLatitude - minLatitude) / 2.0));
+        }
+        #endregion
+
+        #region Menu support
+        public bool CanDragToMap()
+        {
+            return DataObjectType == ObjectType.Site && !IsDerivedSite && m_Cordinates == null;
+        }
+        
+        public bool CanMap()
+        {
+            bool blnMap = false;
+            if (this.DataObjectType == ObjectType.Root)
+            {
+                blnMap = true;
+            }
+            else if (DataObjectType == ObjectType.Group || DataObjectType == ObjectType.SubGroup)
+            {
+                blnMap = Select(delegate(PWObject pwObject2)
+                {
+                    return pwObject2.GetCoordinates() != null;
+                }, false).Count > 0;
+            }
+            else if (DataObjectType == ObjectType.Site && !IsDerivedSite)
+            {
+                blnMap = !(m_Cordinates == null);
+            }
+            return blnMap;
+        }
+        #endregion
     }
-
-    public class BaseFileNode : BaseNode
-    {
-        public System.IO.FileInfo FileLocation { get; set; }
-        protected BaseFileNode(NodeType type, string name, BaseNode parent)
-            : base(type, name, parent)
-        {
-        }
-        static protected BaseFileNode Create(System.Type reflectionType, string name, BaseNode parent, bool isExpanded, System.IO.FileInfo relatedfile)
-        {
-            BaseFileNode bfn = BaseNode.Create(reflectionType, name, parent, isExpanded) as BaseFileNode;
-            bfn.FileLocation = relatedfile;
-            return bfn;
-        }
-    }
-
-    public class EventNode : BaseFileNode
-    {
-        protected EventNode(string name, BaseNode parent)
-            : base(NodeType.EventData, name, parent)
-        {
-        }
-        static public EventNode Create(string name, BaseNode parent, bool isExpanded, System.IO.FileInfo relatedfile)
-        {
-            return BaseFileNode.Create(typeof(EventNode), name, parent, isExpanded, relatedfile) as EventNode;
-        }
-    }
-
 }

@@ -5,8 +5,6 @@ namespace DalleRex.CommonData
 {
     public class UnitGroup
     {
-        UnitGroup m_Parent;
-
         public DataUnitsEnum BaseUnit { get; private set; }
 
         public LoggingFunctionEnum DataType { get; private set; }

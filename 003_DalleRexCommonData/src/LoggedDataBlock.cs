@@ -202,22 +202,22 @@ namespace DalleRex.CommonData
 		}
 
 
-		new public int Add(LoggedDataBlock objLoggedDataBlock)
+		public int Add(LoggedDataBlock objLoggedDataBlock)
 		{
 			return base.Add(objLoggedDataBlock);
 		}
 
-		new public void Insert(int index, LoggedDataBlock objLoggedDataBlock)
+		public void Insert(int index, LoggedDataBlock objLoggedDataBlock)
 		{
 			base.Insert(index, objLoggedDataBlock);
 		}
 
-		new public void Remove(LoggedDataBlock objLoggedDataBlock)
+		public void Remove(LoggedDataBlock objLoggedDataBlock)
 		{
 			base.Remove(objLoggedDataBlock);
 		}
 
-		new public bool Contains(LoggedDataBlock objLoggedDataBlock)
+		public bool Contains(LoggedDataBlock objLoggedDataBlock)
 		{
 			return base.Contains(objLoggedDataBlock);
 		}
