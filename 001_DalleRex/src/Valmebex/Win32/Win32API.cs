@@ -751,10 +751,10 @@ namespace Valmebex.Win32
 		/// <param name="objOverlapped">NativeOverlapped 構造体へのポインタ</param>
 		static public bool HasOverlappedIoCompleted(ref NativeOverlapped objOverlapped)
 		{
-			// Completed means InternalLow holds anything but 259. Every other value, an error
+			// Completed means InternalLow holds anything but Status.Pending. Every other value, an error
 			// status included, counts as completed, so this shows only that the operation is no
 			// longer pending, not that it succeeded.
-			return objOverlapped.InternalLow != (IntPtr)259;
+			return objOverlapped.InternalLow != (IntPtr)(int)Status.Pending;
 		}
 		#endregion
 		
