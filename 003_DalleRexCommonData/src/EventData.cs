@@ -252,10 +252,10 @@ namespace DalleRex.CommonData
                                     foreach (XmlNode xmlEvents in eventEntries)
                                     {
                                         EventEntry Event = null;
-                                        EventType eType2 = 
+                                        EventType eEventType = 
 											(EventType)Enum.Parse(typeof(EventType), EventData.GetXMLAttributeValue(xmlEvents, "Type", "Error"));
                                         //Add the specific object type here
-										switch (eType2)
+										switch (eEventType)
 										{
 											case EventType.DataLogging:
 												Event = new DataLoggingEventEntry();
@@ -279,7 +279,7 @@ namespace DalleRex.CommonData
 											
 										}
 										                                        
-										Event.EventType = eType2;
+										Event.EventType = eEventType;
                                         string strDate = EventData.GetXMLAttributeValue(xmlEvents, "Time", "Error");
                                         Event.EventTime = Convert.ToDateTime(strDate, lcConversion.DateTimeFormat);
 										

@@ -787,7 +787,7 @@ namespace DalleRex.CommonData
                     objDerivedLoggingFunction.Type = Type;
 
                     ArrayList alReadings = new ArrayList();
-                    DateTime dtReading1;
+                    DateTime dtNextReading;
 
                     double dCumulativeValue = 0;
                     // Since rate is per day, 
@@ -799,7 +799,7 @@ namespace DalleRex.CommonData
 
                         alReadings.Add(dCumulativeValue);
                     }
-                    while (GetNextReading(out dReading, out dtReading1));
+                    while (GetNextReading(out dReading, out dtNextReading));
 
                     objDerivedLoggingFunction.AddLoggedDataBlock(dtReading,
                                                                 alReadings,

@@ -495,9 +495,9 @@ namespace DalleRex.CommonData
             }
             else if (DataObjectType == ObjectType.Group || DataObjectType == ObjectType.SubGroup)
             {
-                blnMap = Select(delegate(PWObject pwObject2)
+                blnMap = Select(delegate(PWObject pwObject)
                 {
-                    return pwObject2.GetCoordinates() != null;
+                    return pwObject.GetCoordinates() != null;
                 }, false).Count > 0;
             }
             else if (DataObjectType == ObjectType.Site && !IsDerivedSite)

@@ -21,7 +21,7 @@ namespace DalleRex.CommonData
 
         ~ThreadMessageQueue()
         {
-            Dispose1();
+            Dispose();
         }
 
         /// <summary>
@@ -47,7 +47,7 @@ namespace DalleRex.CommonData
         /// <summary>
         /// Marks the queue as disposed and wakes any waiting callers
         /// </summary>
-        public void Dispose1()
+        public void Dispose()
         {
             m_bDisposed = true;
             m_AutoResetEvent.Set();
