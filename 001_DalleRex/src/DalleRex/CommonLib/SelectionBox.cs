@@ -255,9 +255,6 @@ namespace DalleRex
             }
             #endregion
 
-            bool m_Added = false;
-
-
             #region SelectedIndex property
             /// <summary>
             /// Getter returns the index of the first selected item, or -1 when nothing is selected.

@@ -448,12 +448,10 @@ namespace Valmebex.Utilities
 			}
 		}
 
-        Form m_Parent;
         public void ShowDialogEx(Form parent)
         {
             FormBorderStyle = FormBorderStyle.FixedDialog;
             Show(parent);
-            m_Parent = null;
         }
 
         private void ProgressForm_FormClosing(object sender, FormClosingEventArgs e)
